@@ -1,0 +1,103 @@
+// Stand-in for the Unity engine's Resources (prefabs the host registers by path, sound files from
+// the host's Resources folder), PlayerPrefs (kept in a small file) and SceneManager (scenes built
+// by builders the host registers).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly Dictionary<string, Func<GameObject>> builders = new Dictionary<string, Func<GameObject>>();
+        static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+        /// <summary>The folder that sound files (WAV) are read from.</summary>
+        public static string folder = "Resources";
+
+        /// <summary>Registers a prefab by path; it is built once, on first load, and never runs.</summary>
+        public static void Register(string path, Func<GameObject> build) { builders[path] = build; loaded.Remove(path); }
+        internal static void Reset() { builders.Clear(); loaded.Clear(); }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            if (!loaded.TryGetValue(path, out var asset))
+            {
+                if (builders.TryGetValue(path, out var build))
+                {
+                    Engine.buildingAssets++;
+                    try { asset = build(); } finally { Engine.buildingAssets--; }
+                }
+                else if (File.Exists(Path.Combine(folder, path + ".wav")))
+                    asset = AudioClip.FromWav(Path.GetFileName(path), Path.Combine(folder, path + ".wav"));
+                if (asset == null) return null;
+                loaded[path] = asset;
+            }
+            if (asset is GameObject go && typeof(Component).IsAssignableFrom(typeof(T))) return go.GetComponent<T>();
+            return asset as T;
+        }
+    }
+
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, string> values;
+        static string s_Path = "playerprefs.txt";
+
+        /// <summary>The file the values are kept in; setting it reads that file.</summary>
+        public static string path { get => s_Path; set { s_Path = value; values = null; } }
+
+        static Dictionary<string, string> Values
+        {
+            get
+            {
+                if (values != null) return values;
+                values = new Dictionary<string, string>();
+                if (File.Exists(s_Path))
+                    foreach (var line in File.ReadAllLines(s_Path))
+                    {
+                        int tab = line.IndexOf('\t');
+                        if (tab > 0) values[line.Substring(0, tab)] = line.Substring(tab + 1);
+                    }
+                return values;
+            }
+        }
+
+        static void Set(string key, string value) { Values[key] = value; Save(); }
+        public static void Save() => File.WriteAllLines(s_Path, Values.Select(p => p.Key + "\t" + p.Value));
+        public static bool HasKey(string key) => Values.ContainsKey(key);
+        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
+        public static void DeleteAll() { Values.Clear(); Save(); }
+        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : defaultValue;
+        public static void SetInt(string key, int value) => Set(key, value.ToString());
+        public static float GetFloat(string key, float defaultValue = 0) =>
+            Values.TryGetValue(key, out var v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var f) ? f : defaultValue;
+        public static void SetFloat(string key, float value) => Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) ? v : defaultValue;
+        public static void SetString(string key, string value) => Set(key, value);
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene { public string name; }
+
+    public static class SceneManager
+    {
+        static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
+        static string s_Active = "";
+
+        /// <summary>Registers the code that builds a scene's objects.</summary>
+        public static void Register(string name, Action build) => builders[name] = build;
+        internal static void Reset() { builders.Clear(); s_Active = ""; }
+
+        /// <summary>At the end of the frame: the scene's objects go (but those kept on load) and the named scene is built.</summary>
+        public static void LoadScene(string name) => Engine.pendingScene = name;
+        public static Scene GetActiveScene() => new Scene { name = s_Active };
+
+        internal static void Build(string name)
+        {
+            s_Active = name;
+            if (builders.TryGetValue(name, out var build)) build();
+        }
+    }
+}

@@ -78,7 +78,7 @@ namespace Level1
             handTip.gameObject.SetActive(false);
         }
 
-        public void ShowHandTip(Vector3 startPos, Vector3 endPos, float during)
+        public void ShowHandTip(Vector3 startPos, Vector3 endPos, float during = 1f)
         {
             // Any running hint loop is killed first so two sequences never drive the same hand.
             m_HandTipQue.Kill(false);

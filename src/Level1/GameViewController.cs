@@ -308,7 +308,7 @@ namespace Level1
             // arrives. Input stays blocked until then.
             tool.transform.DOMove(tool.currentCollider.transform.GetChild(0).position, 0.5f).OnComplete(() => 
             {
-                LevelPageManager.Instance.uiController.ShowSecondBar();
+                LevelPageManager.Instance.uiController.ShowSecondBar(0);
                 BlockLayer.Remove();
             });
         }

@@ -91,7 +91,7 @@ namespace Level4
             handTip.gameObject.SetActive(false);
         }
 
-        public void ShowHandTip(Vector3 startPos, Vector3 endPos, float during)
+        public void ShowHandTip(Vector3 startPos, Vector3 endPos, float during = 1f)
         {
             m_HandTipQue.Kill();
             handTip.gameObject.SetActive(true);

@@ -108,6 +108,7 @@ namespace UnityEngine
         internal Vector2 center => transform.TransformPoint(offset);
         internal abstract Vector2 halfExtents { get; }
         internal abstract bool Contains(Vector2 p);
+        public bool OverlapPoint(Vector2 point) => Contains(point);
         internal bool Overlaps(Collider2D other)
         {
             if (this is CircleCollider2D a && other is CircleCollider2D b)

@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Func<GameObject>> builders = new Dictionary<string, Func<GameObject>>();
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
-        /// <summary>The folder that sound files (WAV) are read from.</summary>
+        /// <summary>The host's Resources folder: sounds (WAV) and text files (TXT) are read from it.</summary>
         public static string folder = "Resources";
 
         /// <summary>Registers a prefab by path; it is built once, on first load, and never runs.</summary>
@@ -28,6 +28,8 @@ namespace UnityEngine
                     Engine.buildingAssets++;
                     try { asset = build(); } finally { Engine.buildingAssets--; }
                 }
+                else if (typeof(T) == typeof(TextAsset) && File.Exists(Path.Combine(folder, path + ".txt")))
+                    asset = new TextAsset(File.ReadAllText(Path.Combine(folder, path + ".txt"))) { name = Path.GetFileName(path) };
                 else if (File.Exists(Path.Combine(folder, path + ".wav")))
                     asset = AudioClip.FromWav(Path.GetFileName(path), Path.Combine(folder, path + ".wav"));
                 if (asset == null) return null;
@@ -36,6 +38,13 @@ namespace UnityEngine
             if (asset is GameObject go && typeof(Component).IsAssignableFrom(typeof(T))) return go.GetComponent<T>();
             return asset as T;
         }
+    }
+
+    /// <summary>A text file under the Resources folder.</summary>
+    public class TextAsset : Object
+    {
+        public string text;
+        public TextAsset(string text) { this.text = text; }
     }
 
     public static class PlayerPrefs

@@ -45,7 +45,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         away = true;
         isDragging = true;
         transform.DOKill();
-        offset = transform.position - (Vector3)eventData.position;
+        offset = transform.position - (Vector3)eventData.pressPosition;
     }
 
     public void OnDrag(PointerEventData eventData)

@@ -53,7 +53,7 @@ namespace UnityEngine
     {
         static Camera s_Main;
         /// <summary>The one camera: screen and world coordinates are the same; it stands at z = -10.</summary>
-        public static Camera main => s_Main ??= new GameObject("Main Camera", typeof(Camera)).GetComponent<Camera>();
+        public static Camera main => s_Main ? s_Main : (s_Main = new GameObject("Main Camera", typeof(Camera)).GetComponent<Camera>());
         internal static void Reset() => s_Main = null;
         public Vector3 ScreenToWorldPoint(Vector3 p) => new Vector3(p.x, p.y, -10);
         public Vector3 WorldToScreenPoint(Vector3 p) => new Vector3(p.x, p.y, 10);

@@ -66,6 +66,8 @@ namespace UnityEngine
         /// <summary>Forgets every object and timer: a fresh player (tests start each case with it).</summary>
         public static void Reset()
         {
+            // The old objects go the engine's way first (OnDisable, OnDestroy), so their listeners go too.
+            foreach (var go in live.Where(g => g.transform.parent == null).ToList()) DestroyNow(go);
             live.Clear(); behaviours.Clear(); pendingWake.Clear(); coroutines.Clear(); destroyQueue.Clear();
             exceptions.Clear(); DG.Tweening.DOTween.active.Clear(); pendingScene = null; buildingScene = buildingAssets = 0;
             Time.time = 0; Time.frameCount = 0; Time.deltaTime = FrameTime;

@@ -222,7 +222,12 @@ namespace UnityEngine
             Engine.ActiveChanged(gameObject, wasActive);
         }
 
-        public void SetAsLastSibling() { if (m_Parent != null) { m_Parent.children.Remove(this); m_Parent.children.Add(this); } }
+        /// <summary>Draws this last among its siblings; a root object goes above the other roots.</summary>
+        public void SetAsLastSibling()
+        {
+            if (m_Parent != null) { m_Parent.children.Remove(this); m_Parent.children.Add(this); }
+            else if (Engine.live.Remove(gameObject)) Engine.live.Add(gameObject);
+        }
         public void SetAsFirstSibling() { if (m_Parent != null) { m_Parent.children.Remove(this); m_Parent.children.Insert(0, this); } }
         public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.children.IndexOf(this);
 
@@ -311,7 +316,7 @@ namespace UnityEngine
                 bool engineType = type.Assembly == typeof(Cloner).Assembly;
                 foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    bool serialized = (engineType || f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized;
+                    bool serialized = (engineType || f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute));
                     if (!serialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     f.SetValue(dst, Remap(f.GetValue(src), map));
                 }

@@ -31,7 +31,7 @@ namespace UnityEngine
                 else if (typeof(T) == typeof(TextAsset) && File.Exists(Path.Combine(folder, path + ".txt")))
                     asset = new TextAsset(File.ReadAllText(Path.Combine(folder, path + ".txt"))) { name = Path.GetFileName(path) };
                 else if (File.Exists(Path.Combine(folder, path + ".wav")))
-                    asset = AudioClip.FromWav(Path.GetFileName(path), Path.Combine(folder, path + ".wav"));
+                    asset = AudioClip.FromWav(path, Path.Combine(folder, path + ".wav"));
                 if (asset == null) return null;
                 loaded[path] = asset;
             }

@@ -1,0 +1,143 @@
+using System;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// The scenes and prefabs, built in code with only the objects and wiring the scripts look up or
+/// the jobs need; art is a blank placeholder. Screen and world coordinates are the same; a canvas
+/// is 100 pixels to a unit.
+/// </summary>
+public static class Scenes
+{
+    public static readonly string[] Levels = { "Level1", "Level2", "Level3", "Level4", "Level5", "Level6" };
+
+    public static void Register()
+    {
+        SceneManager.Register("MapPage", BuildMapPage);
+        foreach (var level in Levels)
+        {
+            SceneManager.Register(level, () => { });
+        }
+        Resources.Register("BlockLayer2", () => FullScreen<BlockLayer>("BlockLayer2").gameObject);
+        Resources.Register("Loading", () => FullScreen<Loading>("Loading").gameObject);
+        Resources.Register("RateUsPopUp", () =>
+        {
+            var popup = FullScreen<RateUsPopUp>("RateUsPopUp");
+            Button("RateBtn", popup.transform, new Vector2(-1, -1), popup.OnRateClick);
+            Button("LaterBtn", popup.transform, new Vector2(1, -1), popup.OnLaterClick);
+            return popup.gameObject;
+        });
+        Resources.Register("IapPopUp", () =>
+        {
+            var popup = FullScreen<IapPopUp>("IapPopUp");
+            Button("BuyBtn", popup.transform, new Vector2(-1, -1), popup.OnBuyClick);
+            Button("CloseBtn", popup.transform, new Vector2(1, -1), popup.OnCloseClick);
+            return popup.gameObject;
+        });
+        Resources.Register("PresentPopup", () =>
+        {
+            var popup = FullScreen<PresentPopupController>("PresentPopup");
+            popup.presents = new GameObject[PresentPopupController.PresentCount];
+            for (int i = 0; i < popup.presents.Length; i++)
+            {
+                popup.presents[i] = Sprite("Present" + (i + 1), popup.transform, Vector3.zero).gameObject;
+                popup.presents[i].SetActive(false);
+            }
+            Button("OkBtn", popup.transform, new Vector2(0, -1.5f), popup.OnOkClick);
+            return popup.gameObject;
+        });
+    }
+
+    public static GameObject Node(string name, Transform parent, Vector3 position, params Type[] components)
+    {
+        var go = new GameObject(name, components);
+        go.transform.SetParent(parent, false);
+        go.transform.localPosition = position;
+        return go;
+    }
+
+    public static SpriteRenderer Sprite(string name, Transform parent, Vector3 position)
+    {
+        var sprite = Node(name, parent, position, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+        sprite.sprite = new Sprite(name);
+        return sprite;
+    }
+
+    public static RectTransform UI(string name, Transform parent, Vector2 position, Vector2 size, params Type[] components)
+    {
+        var rect = (RectTransform)Node(name, parent, position, typeof(RectTransform)).transform;
+        rect.sizeDelta = size;
+        foreach (var type in components)
+        {
+            rect.gameObject.AddComponent(type);
+        }
+        return rect;
+    }
+
+    public static Button Button(string name, Transform parent, Vector2 position, UnityAction onClick)
+    {
+        var button = UI(name, parent, position, new Vector2(1.2f, 0.6f), typeof(Image), typeof(Button)).GetComponent<Button>();
+        button.GetComponent<Image>().sprite = new Sprite(name);
+        button.onClick.AddListener(onClick);
+        return button;
+    }
+
+    /// <summary>A root object with a full-screen image that takes every touch, holding T.</summary>
+    public static T FullScreen<T>(string name) where T : Component
+    {
+        var rect = UI(name, null, Vector2.zero, new Vector2(1000, 1000), typeof(Image), typeof(T));
+        rect.GetComponent<Image>().color = new Color(0, 0, 0, 0.5f);
+        return rect.GetComponent<T>();
+    }
+
+    /// <summary>A canvas: UI under it is laid out in pixels, 100 to a unit.</summary>
+    public static Transform Canvas(string name = "Canvas")
+    {
+        var canvas = Node(name, null, Vector3.zero, typeof(RectTransform)).transform;
+        canvas.localScale = Vector3.one * 0.01f;
+        return canvas;
+    }
+
+    static readonly Vector3[] MarkerPositions =
+    {
+        new Vector3(-3, -3.5f), new Vector3(-1, -2.5f), new Vector3(1.5f, -2), new Vector3(2.5f, 0), new Vector3(0.5f, 1.5f), new Vector3(-2, 3),
+    };
+
+    static void BuildMapPage()
+    {
+        var manager = Node("MapPageManager", null, Vector3.zero).AddComponent<MapPageManager>();
+        manager.togetherParticle = Node("TogetherParticle", manager.transform, Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+
+        var view = Node("MapView", null, Vector3.zero).AddComponent<MapPageViewController>();
+        view.bg = Sprite("MapBg", view.transform, Vector3.zero);
+        view.container = Node("Container", view.transform, Vector3.zero).transform;
+        view.animsContainer = Node("Anims", view.container, Vector3.zero).transform;
+        view.roadLvs = Node("RoadLvs", view.container, Vector3.zero).transform;
+        view.mapStatusGray = new Sprite("map_gray");
+        view.mapStatusUnlocked = new Sprite("map_unlocked");
+        view.mapStatusCurrent = new Sprite("map_current");
+        view.mapStatusClick = new Sprite("map_click");
+        for (int i = 0; i < MarkerPositions.Length; i++)
+        {
+            // "L3" is level 3; child 0 is where the effect plays, child 1 the sign's path node.
+            var marker = Node("L" + (i + 1), view.roadLvs, MarkerPositions[i], typeof(SpriteRenderer), typeof(BoxCollider2D));
+            marker.transform.localScale = Vector3.one * 0.8f;
+            marker.GetComponent<SpriteRenderer>().sprite = view.mapStatusGray;
+            marker.GetComponent<Collider2D>().enabled = false;
+            Node("Effect", marker.transform, new Vector3(0, 0.3f));
+            Node("Node", marker.transform, new Vector3(0, -0.6f));
+        }
+        view.sign = Sprite("Sign", view.container, Vector3.zero).transform;
+        manager.viewController = view;
+
+        var canvas = Canvas();
+        var ui = canvas.gameObject.AddComponent<MapUIController>();
+        var top = UI("Top_Anchor", canvas, new Vector2(0, 500), Vector2.zero);
+        ui.btnHome = UI("HomeBtn", top, new Vector2(-250, -60), new Vector2(100, 100), typeof(Image));
+        ui.btnStore = UI("StoreBtn", top, new Vector2(0, -60), new Vector2(100, 100), typeof(Image));
+        ui.btnMoregame = UI("MoreBtn", top, new Vector2(250, -60), new Vector2(100, 100), typeof(Image));
+        manager.uiController = ui;
+    }
+}

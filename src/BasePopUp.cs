@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// A popup made from a prefab: it waits for its game view to be loaded, scales in from
-/// scaleCenter (or its own place), and on Close scales back and is destroyed.
+/// scaleCenter (or its own place), and on Close scales back and is destroyed. OnUnlockContents
+/// runs when all content is or becomes owned.
 /// </summary>
 public class BasePopUp : MonoBehaviour
 {
@@ -25,6 +26,12 @@ public class BasePopUp : MonoBehaviour
 
     protected virtual IEnumerator Start()
     {
+        if (UnlockManager.instance.GetUnlockAllContent())
+        {
+            OnUnlockContents();
+        }
+        Messenger.AddListener("event_unlock_contents", OnUnlockContents);
+
         while (checkViewLoaded != null && !checkViewLoaded.isPreloaded)
         {
             yield return null;
@@ -55,6 +62,11 @@ public class BasePopUp : MonoBehaviour
 
     protected virtual void OnUnlockContents()
     {
+    }
+
+    void OnDestroy()
+    {
+        Messenger.RemoveListener("event_unlock_contents", OnUnlockContents);
     }
 
     public virtual void Close()

@@ -12,12 +12,7 @@ namespace DG.Tweening
     public delegate void TweenCallback();
     public enum LoopType { Restart, Yoyo, Incremental }
     public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
-    public enum Ease
-    {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo,
-        InCirc, OutCirc, InOutCirc, InBack, OutBack, InOutBack, InBounce, OutBounce, InOutBounce
-    }
+    public enum Ease { Linear, OutSine, InOutSine, InQuad, OutQuad, InQuart, OutQuart, InBack, OutBack }
 
     public abstract class Tween
     {
@@ -169,9 +164,6 @@ namespace DG.Tweening
             foreach (var t in list) t.Kill(complete);
             return list.Count;
         }
-
-        /// <summary>Tweens that are running or waiting on their delay.</summary>
-        public static int TotalPlayingTweens() => active.Count(t => !t.killed && !t.completed);
     }
 
     public sealed class TweenCompletion : CustomYieldInstruction
@@ -190,9 +182,6 @@ namespace DG.Tweening
             t.killed = true;
         }
         public static Tween Play(this Tween t) => t;
-        public static void Complete(this Tween t) => t?.Complete();
-        public static bool IsActive(this Tween t) => t != null && !t.killed && !t.completed;
-        public static bool IsPlaying(this Tween t) => t.IsActive();
         public static CustomYieldInstruction WaitForCompletion(this Tween t) => new TweenCompletion(t);
     }
 
@@ -207,16 +196,9 @@ namespace DG.Tweening
             t.loopType = loopType;
             return t;
         }
-        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static Sequence Append(this Sequence s, Tween t) { s.Add(t); return s; }
         public static Sequence AppendInterval(this Sequence s, float interval) { s.AddInterval(interval); return s; }
-        public static Sequence AppendCallback(this Sequence s, TweenCallback callback)
-        {
-            var t = new Tweener(null, 0, () => new float[0], new float[0], (v, e) => { }) { onComplete = callback };
-            s.Add(t);
-            return s;
-        }
     }
 
     /// <summary>A component that moves its object along a path drawn in the editor; nothing calls it.</summary>

@@ -65,8 +65,6 @@ namespace DG.Tweening
             new Tweener(t, duration, () => new[] { t.anchoredPosition.x }, new[] { end }, (v, e) => t.anchoredPosition = new Vector2(v[0], t.anchoredPosition.y));
         public static Tweener DOAnchorPosY(this RectTransform t, float end, float duration, bool snapping = false) =>
             new Tweener(t, duration, () => new[] { t.anchoredPosition.y }, new[] { end }, (v, e) => t.anchoredPosition = new Vector2(t.anchoredPosition.x, v[0]));
-        public static Tweener DOAnchorPos(this RectTransform t, Vector2 end, float duration, bool snapping = false) =>
-            new Tweener(t, duration, () => new[] { t.anchoredPosition.x, t.anchoredPosition.y }, new[] { end.x, end.y }, (v, e) => t.anchoredPosition = new Vector2(v[0], v[1]));
 
         public static Tweener DOFade(this SpriteRenderer r, float end, float duration) =>
             new Tweener(r, duration, () => new[] { r.color.a }, new[] { end }, (v, e) => { var c = r.color; c.a = v[0]; r.color = c; });
@@ -74,14 +72,12 @@ namespace DG.Tweening
             new Tweener(g, duration, () => new[] { g.color.a }, new[] { end }, (v, e) => { var c = g.color; c.a = v[0]; g.color = c; });
 
         /// <summary>Types the text out: the shown part grows with the eased progress.</summary>
-        public static Tweener DOText(this Text text, string end, float duration, bool richTextEnabled = true, ScrambleMode scrambleMode = ScrambleMode.None, string scrambleChars = null) =>
+        public static Tweener DOText(this Text text, string end, float duration, bool richTextEnabled = true) =>
             new Tweener(text, duration, () => new[] { 0f }, new[] { 1f }, (v, e) =>
                 text.text = end.Substring(0, (int)Math.Round(end.Length * Mathf.Clamp01(v[0]))));
 
         public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
     }
-
-    public enum ScrambleMode { None }
 
     /// <summary>The eases' curves (progress 0..1 to eased 0..1; the Back eases overshoot).</summary>
     static class Eases
@@ -90,54 +86,19 @@ namespace DG.Tweening
 
         public static float Evaluate(Ease ease, float t)
         {
-            double p = t;
+            double p = t, q = p - 1;
             switch (ease)
             {
-                case Ease.Linear: return t;
-                case Ease.InSine: return (float)(1 - Math.Cos(p * Math.PI / 2));
                 case Ease.OutSine: return (float)Math.Sin(p * Math.PI / 2);
                 case Ease.InOutSine: return (float)(-(Math.Cos(Math.PI * p) - 1) / 2);
                 case Ease.InQuad: return t * t;
-                case Ease.Unset:
                 case Ease.OutQuad: return 1 - (1 - t) * (1 - t);
-                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - (float)Math.Pow(-2 * p + 2, 2) / 2;
-                case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: return 1 - (float)Math.Pow(1 - p, 3);
-                case Ease.InOutCubic: return t < 0.5f ? 4 * t * t * t : 1 - (float)Math.Pow(-2 * p + 2, 3) / 2;
                 case Ease.InQuart: return t * t * t * t;
                 case Ease.OutQuart: return 1 - (float)Math.Pow(1 - p, 4);
-                case Ease.InOutQuart: return t < 0.5f ? 8 * t * t * t * t : 1 - (float)Math.Pow(-2 * p + 2, 4) / 2;
-                case Ease.InQuint: return (float)Math.Pow(p, 5);
-                case Ease.OutQuint: return 1 - (float)Math.Pow(1 - p, 5);
-                case Ease.InOutQuint: return t < 0.5f ? 16 * (float)Math.Pow(p, 5) : 1 - (float)Math.Pow(-2 * p + 2, 5) / 2;
-                case Ease.InExpo: return t == 0 ? 0 : (float)Math.Pow(2, 10 * p - 10);
-                case Ease.OutExpo: return t == 1 ? 1 : 1 - (float)Math.Pow(2, -10 * p);
-                case Ease.InOutExpo: return t == 0 || t == 1 ? t : t < 0.5f ? (float)Math.Pow(2, 20 * p - 10) / 2 : (2 - (float)Math.Pow(2, -20 * p + 10)) / 2;
-                case Ease.InCirc: return 1 - (float)Math.Sqrt(1 - p * p);
-                case Ease.OutCirc: return (float)Math.Sqrt(1 - Math.Pow(p - 1, 2));
-                case Ease.InOutCirc: return t < 0.5f ? (1 - (float)Math.Sqrt(1 - Math.Pow(2 * p, 2))) / 2 : ((float)Math.Sqrt(1 - Math.Pow(-2 * p + 2, 2)) + 1) / 2;
                 case Ease.InBack: return (Overshoot + 1) * t * t * t - Overshoot * t * t;
-                case Ease.OutBack: { double q = p - 1; return (float)(1 + (Overshoot + 1) * q * q * q + Overshoot * q * q); }
-                case Ease.InOutBack:
-                {
-                    double c = Overshoot * 1.525;
-                    return (float)(p < 0.5 ? Math.Pow(2 * p, 2) * ((c + 1) * 2 * p - c) / 2 : (Math.Pow(2 * p - 2, 2) * ((c + 1) * (p * 2 - 2) + c) + 2) / 2);
-                }
-                case Ease.OutBounce: return Bounce(t);
-                case Ease.InBounce: return 1 - Bounce(1 - t);
-                case Ease.InOutBounce: return t < 0.5f ? (1 - Bounce(1 - 2 * t)) / 2 : (1 + Bounce(2 * t - 1)) / 2;
+                case Ease.OutBack: return (float)(1 + (Overshoot + 1) * q * q * q + Overshoot * q * q);
                 default: return t;
             }
-        }
-
-        static float Bounce(float t)
-        {
-            const float n = 7.5625f, d = 2.75f;
-            if (t < 1 / d) return n * t * t;
-            if (t < 2 / d) { t -= 1.5f / d; return n * t * t + 0.75f; }
-            if (t < 2.5f / d) { t -= 2.25f / d; return n * t * t + 0.9375f; }
-            t -= 2.625f / d;
-            return n * t * t + 0.984375f;
         }
     }
 }

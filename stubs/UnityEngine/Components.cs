@@ -21,7 +21,6 @@ namespace UnityEngine
         public bool enabled = true;
         public string sortingLayerName = "Default";
         public int sortingOrder;
-        public Material material;
     }
 
     public class SpriteRenderer : Renderer
@@ -56,7 +55,6 @@ namespace UnityEngine
         public static Camera main => s_Main ? s_Main : (s_Main = new GameObject("Main Camera", typeof(Camera)).GetComponent<Camera>());
         internal static void Reset() => s_Main = null;
         public Vector3 ScreenToWorldPoint(Vector3 p) => new Vector3(p.x, p.y, -10);
-        public Vector3 WorldToScreenPoint(Vector3 p) => new Vector3(p.x, p.y, 10);
     }
 
     public class AudioClip : Object
@@ -146,7 +144,7 @@ namespace UnityEngine
         static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
         internal static void Reset() { touching.Clear(); Camera.Reset(); }
 
-        internal static IEnumerable<Collider2D> Colliders =>
+        internal static List<Collider2D> Colliders =>
             Engine.live.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider2D>()).Where(c => c.enabled).ToList();
 
         /// <summary>The topmost collider at a point: the one nearest the camera, else the last drawn.</summary>
@@ -162,10 +160,10 @@ namespace UnityEngine
         {
             var all = Colliders;
             var now = new HashSet<(Collider2D, Collider2D)>();
-            for (int i = 0; i < all.Count(); i++)
-                for (int j = i + 1; j < all.Count(); j++)
+            for (int i = 0; i < all.Count; i++)
+                for (int j = i + 1; j < all.Count; j++)
                 {
-                    Collider2D a = all.ElementAt(i), b = all.ElementAt(j);
+                    Collider2D a = all[i], b = all[j];
                     if (a.gameObject != b.gameObject && (a.isTrigger || b.isTrigger) && a.Overlaps(b)) now.Add((a, b));
                 }
             foreach (var (a, b) in touching.Where(p => !now.Contains(p)).ToList())

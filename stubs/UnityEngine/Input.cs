@@ -18,8 +18,6 @@ namespace UnityEngine
 
         public static Vector3 mousePosition => s_Pointer;
         public static bool GetMouseButton(int button) => s_Down;
-        public static bool GetMouseButtonDown(int button) => s_Down && !s_WasDown;
-        public static bool GetMouseButtonUp(int button) => !s_Down && s_WasDown;
 
         /// <summary>The host's pointer: where it is and whether it is pressed; events follow in the next frame.</summary>
         public static void SetPointer(Vector2 position, bool pressed)
@@ -156,7 +154,6 @@ namespace UnityEngine.Events
     {
         protected readonly List<Delegate> listeners = new List<Delegate>();
         public void RemoveAllListeners() => listeners.Clear();
-        public int GetListenerCount() => listeners.Count;
 
         /// <summary>A copy whose listeners point at the copies of their targets (Instantiate).</summary>
         internal UnityEventBase CloneWith(Func<object, object> map)

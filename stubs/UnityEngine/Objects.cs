@@ -33,8 +33,6 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original);
-        public static T FindObjectOfType<T>() where T : Object =>
-            Engine.live.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().FirstOrDefault();
     }
 
     public sealed class GameObject : Object
@@ -72,8 +70,6 @@ namespace UnityEngine
             m_Active = value;
             Engine.ActiveChanged(this, before);
         }
-
-        public bool CompareTag(string t) => tag == t;
 
         public Component AddComponent(Type type)
         {
@@ -135,17 +131,7 @@ namespace UnityEngine
             Walk(transform);
             return list.ToArray();
         }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var c = t.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default;
-        }
         public void SendMessage(string methodName, object value = null) => m_GameObject.SendMessage(methodName, value);
-        public bool CompareTag(string t) => m_GameObject.tag == t;
     }
 
     public class Behaviour : Component
@@ -156,7 +142,6 @@ namespace UnityEngine
             get => m_Enabled;
             set { if (m_Enabled == value) return; m_Enabled = value; Engine.EnabledChanged(this); }
         }
-        public bool isActiveAndEnabled => m_Enabled && gameObject.activeInHierarchy;
     }
 
     public class Transform : Component, IEnumerable
@@ -184,14 +169,12 @@ namespace UnityEngine
             get => m_Parent == null ? localPosition : m_Parent.TransformPoint(localPosition);
             set => localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value);
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 right
         {
             get => rotation * Vector3.right;
             set => rotation = Quaternion.Euler(0, 0, Mathf.Atan2(value.y, value.x) * Mathf.Rad2Deg);
         }
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -228,8 +211,6 @@ namespace UnityEngine
             if (m_Parent != null) { m_Parent.children.Remove(this); m_Parent.children.Add(this); }
             else if (Engine.live.Remove(gameObject)) Engine.live.Add(gameObject);
         }
-        public void SetAsFirstSibling() { if (m_Parent != null) { m_Parent.children.Remove(this); m_Parent.children.Insert(0, this); } }
-        public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.children.IndexOf(this);
 
         /// <summary>A path of child names separated by '/', active or not.</summary>
         public Transform Find(string path)

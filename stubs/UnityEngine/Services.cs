@@ -73,39 +73,26 @@ namespace UnityEngine
 
         static void Set(string key, string value) { Values[key] = value; Save(); }
         public static void Save() => File.WriteAllLines(s_Path, Values.Select(p => p.Key + "\t" + p.Value));
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : defaultValue;
         public static void SetInt(string key, int value) => Set(key, value.ToString());
-        public static float GetFloat(string key, float defaultValue = 0) =>
-            Values.TryGetValue(key, out var v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var f) ? f : defaultValue;
-        public static void SetFloat(string key, float value) => Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) ? v : defaultValue;
-        public static void SetString(string key, string value) => Set(key, value);
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene { public string name; }
-
     public static class SceneManager
     {
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
-        static string s_Active = "";
 
         /// <summary>Registers the code that builds a scene's objects.</summary>
         public static void Register(string name, Action build) => builders[name] = build;
-        internal static void Reset() { builders.Clear(); s_Active = ""; }
+        internal static void Reset() => builders.Clear();
 
         /// <summary>At the end of the frame: the scene's objects go (but those kept on load) and the named scene is built.</summary>
         public static void LoadScene(string name) => Engine.pendingScene = name;
-        public static Scene GetActiveScene() => new Scene { name = s_Active };
 
         internal static void Build(string name)
         {
-            s_Active = name;
             if (builders.TryGetValue(name, out var build)) build();
         }
     }

@@ -77,6 +77,5 @@ namespace UnityEngine.UI
         internal IEnumerable<Toggle> Toggles() =>
             Engine.live.SelectMany(g => g.GetComponents<Toggle>()).Where(t => t.group == this);
         public IEnumerable<Toggle> ActiveToggles() => Toggles().Where(t => t.isOn);
-        public bool AnyTogglesOn() => ActiveToggles().Any();
     }
 }

@@ -47,31 +47,32 @@ public class FrameworkTests
         Assert.False(UnlockManager.instance.GetUnlockFullVersion());
     }
 
-    static Level1.LevelStartStory Story()
+    /// <summary>Level 1's opening story (four lines) on a bottom text, started; ended counts OnStoryEnd.</summary>
+    static Level1.LevelStartStory StartStory(Play play, System.Action ended)
     {
-        var go = Build(() =>
+        var story = Build(() =>
         {
             var canvas = Scenes.Canvas("StoryCanvas");
             var bottom = Scenes.UI("BottomText", canvas, new Vector2(0, -400), new Vector2(800, 150), typeof(Image), typeof(StoryBottomText));
             bottom.GetComponent<StoryBottomText>().text = Scenes.UI("Line", bottom, Vector2.zero, Vector2.zero, typeof(Text)).GetComponent<Text>();
-            var story = Scenes.Node("Story", null, Vector3.zero).AddComponent<Level1.LevelStartStory>();
-            story.lv1_1 = Scenes.Node("lv1_1", story.transform, Vector3.zero).AddComponent<Armature>();
-            story.bottomText = bottom.GetComponent<StoryBottomText>();
-            return story.gameObject;
-        });
-        return go.GetComponent<Level1.LevelStartStory>();
+            var s = Scenes.Node("Story", null, Vector3.zero).AddComponent<Level1.LevelStartStory>();
+            s.lv1_1 = Scenes.Node("lv1_1", s.transform, Vector3.zero).AddComponent<Armature>();
+            s.bottomText = bottom.GetComponent<StoryBottomText>();
+            return s.gameObject;
+        }).GetComponent<Level1.LevelStartStory>();
+        play.Run("wait 0.1");
+        story.StartStory();
+        story.OnStoryEnd += ended;
+        play.Run("wait 0.5");
+        return story;
     }
 
     [Fact]
-    public void AStoryMovesOneLinePerTapAndFinishesAfterItsLastLine()
+    public void AStoryMovesOneLinePerTapAndFinishesAfterItsLastLineOrOnSkipAll()
     {
         using var play = new Play();
-        var story = Story();
         int ended = 0;
-        play.Run("wait 0.1");
-        story.StartStory();
-        story.OnStoryEnd += () => ended++;
-        play.Run("wait 0.5");
+        StartStory(play, () => ended++);
         var line = Play.Find("Line").GetComponent<Text>();
         for (int i = 1; i <= 4; i++)
         {
@@ -82,20 +83,11 @@ public class FrameworkTests
         Assert.Equal(1, ended);
         Assert.Null(Play.Find("BottomText"));
         Assert.Null(Play.Find("Story"));
-    }
 
-    [Fact]
-    public void SkipAllFinishesAStoryAtOnce()
-    {
-        using var play = new Play();
-        var story = Story();
-        int ended = 0;
-        play.Run("wait 0.1");
-        story.StartStory();
-        story.OnStoryEnd += () => ended++;
-        play.Run("wait 0.5", "tap BottomText", "wait 0.2");
+        var story = StartStory(play, () => ended++);
+        play.Run("tap BottomText", "wait 0.2");
         story.SkipAll();
-        Assert.Equal(1, ended);
+        Assert.Equal(2, ended);
         Assert.Null(Play.Find("BottomText"));
     }
 

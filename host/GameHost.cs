@@ -110,10 +110,9 @@ public class GameHost
             point = new Vector2(x, y);
             return true;
         }
-        var go = name == null ? null : GameObject.Find(name);
+        var go = Find(name);
         if (go == null)
         {
-            output.WriteLine("no active object named " + name);
             return false;
         }
         var collider = go.GetComponent<Collider2D>();
@@ -131,13 +130,22 @@ public class GameHost
             }
             return;
         }
-        var go = GameObject.Find(name);
+        var go = Find(name);
+        if (go != null)
+        {
+            Show(go.transform, 0);
+        }
+    }
+
+    /// <summary>The active object of that name; a missing one is reported.</summary>
+    GameObject Find(string name)
+    {
+        var go = name == null ? null : GameObject.Find(name);
         if (go == null)
         {
             output.WriteLine("no active object named " + name);
-            return;
         }
-        Show(go.transform, 0);
+        return go;
     }
 
     void Show(Transform t, int depth)

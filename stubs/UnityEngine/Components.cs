@@ -151,10 +151,7 @@ namespace UnityEngine
         public static Collider2D OverlapPoint(Vector2 p) =>
             Colliders.Where(c => c.Contains(p)).Select((c, i) => (c, i)).OrderBy(x => x.c.transform.position.z).ThenByDescending(x => x.i).Select(x => x.c).FirstOrDefault();
 
-        static void Send(Component target, string message, object arg)
-        {
-            foreach (var mb in target.gameObject.GetComponents<MonoBehaviour>()) Engine.Call(mb, message, arg);
-        }
+        static void Send(Component target, string message, object arg) => Engine.Broadcast(target.gameObject, message, arg);
 
         internal static void Step()
         {

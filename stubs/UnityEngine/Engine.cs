@@ -129,9 +129,14 @@ namespace UnityEngine
             bool now = go.activeInHierarchy;
             if (now && !before)
                 foreach (var g in Subtree(go)) { if (g.activeInHierarchy) WakeObject(g); }
-            else if (!now && before)
-                foreach (var g in Subtree(go))
-                    foreach (var mb in g.components.OfType<MonoBehaviour>().ToList()) { Sleep(mb); StopCoroutines(mb); }
+            else if (!now && before) Deactivate(go);
+        }
+
+        /// <summary>OnDisable for every behaviour under an object that goes inactive; their coroutines stop.</summary>
+        static void Deactivate(GameObject go)
+        {
+            foreach (var g in Subtree(go))
+                foreach (var mb in g.components.OfType<MonoBehaviour>().ToList()) { Sleep(mb); StopCoroutines(mb); }
         }
 
         internal static void EnabledChanged(Behaviour b)
@@ -142,6 +147,14 @@ namespace UnityEngine
 
         /// <summary>Calls a message method by name (any visibility, base classes too); false when none has it.</summary>
         internal static bool Call(MonoBehaviour mb, string name, params object[] args) => Invoke(mb, name, args, out _);
+
+        /// <summary>Calls a message on every behaviour of an object; false when none has it.</summary>
+        internal static bool Broadcast(GameObject go, string name, params object[] args)
+        {
+            bool found = false;
+            foreach (var mb in go.components.OfType<MonoBehaviour>().ToList()) found |= Call(mb, name, args);
+            return found;
+        }
 
         static bool Invoke(MonoBehaviour mb, string name, object[] args, out object result)
         {
@@ -240,9 +253,7 @@ namespace UnityEngine
             if (!obj) return;
             if (obj is GameObject go)
             {
-                if (go.activeInHierarchy)
-                    foreach (var g in Subtree(go))
-                        foreach (var mb in g.components.OfType<MonoBehaviour>().ToList()) { Sleep(mb); StopCoroutines(mb); }
+                if (go.activeInHierarchy) Deactivate(go);
                 foreach (var g in Subtree(go))
                 {
                     foreach (var c in g.components.ToList())

@@ -63,7 +63,7 @@ namespace UnityEngine
         static void SendMouse(GameObject go, string message)
         {
             if (!go) return;
-            foreach (var mb in go.GetComponents<MonoBehaviour>().ToList()) Engine.Call(mb, message);
+            Engine.Broadcast(go, message);
         }
 
         internal static void Process()

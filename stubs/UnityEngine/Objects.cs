@@ -90,17 +90,12 @@ namespace UnityEngine
         /// <summary>Calls the named method on every behaviour of this object that has it.</summary>
         public void SendMessage(string methodName, object value = null)
         {
-            bool found = false;
-            foreach (var b in components.OfType<MonoBehaviour>().ToList())
-                found |= Engine.Call(b, methodName, value == null ? Array.Empty<object>() : new[] { value });
-            if (!found) Debug.LogError($"SendMessage {methodName} has no receiver on {name}");
+            if (!Engine.Broadcast(this, methodName, value == null ? Array.Empty<object>() : new[] { value })) Debug.LogError($"SendMessage {methodName} has no receiver on {name}");
         }
 
         public void SendMessageUpwards(string methodName, object value)
         {
-            for (var t = transform; t != null; t = t.parent)
-                foreach (var b in t.gameObject.components.OfType<MonoBehaviour>().ToList())
-                    Engine.Call(b, methodName, value);
+            for (var t = transform; t != null; t = t.parent) Engine.Broadcast(t.gameObject, methodName, value);
         }
     }
 

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// the jobs need; art is a blank placeholder. Screen and world coordinates are the same; a canvas
 /// is 100 pixels to a unit.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
     public static readonly string[] Levels = { "Level1", "Level2", "Level3", "Level4", "Level5", "Level6" };
 
@@ -20,6 +20,13 @@ public static class Scenes
         {
             SceneManager.Register(level, () => { });
         }
+        RegisterLevel1();
+        RegisterLevel2();
+        RegisterLevel3();
+        RegisterLevel4();
+        RegisterLevel5();
+        RegisterLevel6();
+        Resources.Register("StarAnimImage", () => Sprite("StarAnimImage", null, Vector3.zero).gameObject);
         Resources.Register("BlockLayer2", () => FullScreen<BlockLayer>("BlockLayer2").gameObject);
         Resources.Register("Loading", () => FullScreen<Loading>("Loading").gameObject);
         Resources.Register("RateUsPopUp", () =>
@@ -139,5 +146,43 @@ public static class Scenes
         ui.btnStore = UI("StoreBtn", top, new Vector2(0, -60), new Vector2(100, 100), typeof(Image));
         ui.btnMoregame = UI("MoreBtn", top, new Vector2(250, -60), new Vector2(100, 100), typeof(Image));
         manager.uiController = ui;
+    }
+
+    /// <summary>
+    /// What every play level's page looks up: the three particles, the page manager, the game view
+    /// and the canvas holding the UI controller with its top buttons, hand hints and (withBars) the
+    /// first bar and the second bar's scroll content and close button.
+    /// </summary>
+    public static (TPage page, TUI ui, TView view) LevelPage<TPage, TUI, TView>(bool withBars = true)
+        where TPage : Component where TUI : Component where TView : Component
+    {
+        foreach (var particle in new[] { "leveldone", "tooldone_fullscreen", "tool_small" })
+        {
+            Node(particle, null, Vector3.zero, typeof(ParticleSystem));
+        }
+        var page = Node("LevelPageManager", null, Vector3.zero).AddComponent<TPage>();
+        var view = Node("GameView", null, Vector3.zero).AddComponent<TView>();
+        var canvas = Canvas();
+        var ui = canvas.gameObject.AddComponent<TUI>();
+        var top = UI("Top_Anchor", canvas, new Vector2(0, 500), Vector2.zero);
+        UI("HomeBtn", top, new Vector2(-250, 60), new Vector2(100, 100), typeof(Image));
+        UI("StoreBtn", top, new Vector2(0, 60), new Vector2(100, 100), typeof(Image));
+        UI("MoreBtnInGame", top, new Vector2(250, 60), new Vector2(100, 100), typeof(Image));
+        if (withBars)
+        {
+            var left = UI("Left_Anchor", canvas, new Vector2(-450, 0), Vector2.zero);
+            UI("FirstBar", left, new Vector2(-90, 0), new Vector2(150, 800));
+            var second = UI("SecondBar", left, new Vector2(-120, 0), new Vector2(150, 800));
+            var viewport = UI("Viewport", UI("ScrollBar", second, Vector2.zero, new Vector2(150, 700)), Vector2.zero, new Vector2(150, 700));
+            UI("Content", viewport, Vector2.zero, new Vector2(150, 700));
+            UI("CloseBtn", second, new Vector2(0, -380), new Vector2(120, 60), typeof(Image), typeof(Button)).gameObject.SetActive(false);
+        }
+        var handTip = UI("HandUITip", canvas, Vector2.zero, Vector2.zero);
+        UI("Hand", handTip, Vector2.zero, new Vector2(80, 80), typeof(Image)).GetComponent<Image>().raycastTarget = false;
+        handTip.gameObject.SetActive(false);
+        var handClickTip = UI("HandClickTip", canvas, Vector2.zero, Vector2.zero);
+        UI("Hand", handClickTip, Vector2.zero, new Vector2(80, 80), typeof(Image)).GetComponent<Image>().raycastTarget = false;
+        handClickTip.gameObject.SetActive(false);
+        return (page, ui, view);
     }
 }

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>The Level4 scene and the prefabs only it loads.</summary>
+public static partial class Scenes
+{
+    static void RegisterLevel4()
+    {
+    }
+}

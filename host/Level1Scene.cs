@@ -22,7 +22,7 @@ public static partial class Scenes
     /// </summary>
     static void BuildLevel1()
     {
-        var (page, ui, view) = LevelPage<LevelPageManager, GameUIController, GameViewController>();
+        var (_, ui, view) = LevelPage<LevelPageManager, GameUIController, GameViewController>();
         var canvas = ui.transform;
         var firstBar = canvas.Find("Left_Anchor/FirstBar");
         // Each tool is touchable only once the one before it is done (the first from the start).

@@ -1,10 +1,180 @@
+using System.Linq;
+using Bone2D;
+using Level2;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>The Level2 scene and the prefabs only it loads.</summary>
 public static partial class Scenes
 {
     static void RegisterLevel2()
     {
+        SceneManager.Register("Level2", BuildLevel2);
+    }
+
+    /// <summary>
+    /// The dolphin in its net: three net lines over four net pieces, dirt patches, wounds and germs
+    /// on it, the plate for the germs, the cookie game beside the screen, the five tools in the first
+    /// bar (brush and ointment wait in place of soap and needle) and the clamp and style bars.
+    /// </summary>
+    static void BuildLevel2()
+    {
+        var (_, ui, view) = LevelPage<LevelPageManager, GameUIController, GameViewController>();
+        var canvas = ui.transform;
+        var gaming = view.gaming = Node("Gaming", view.transform, Vector3.zero).transform;
+        gaming.gameObject.SetActive(false);
+        view.dolphin = Node("Dolphin", gaming, Vector3.zero).AddComponent<Armature>();
+        view.netList = Enumerable.Range(1, 4).Select(i => Sprite("Net" + i, gaming, new Vector3(i - 2.5f, 2))).ToArray();
+        // The view reads the digit after the fifth character of a line's name.
+        var lines = Targets("Line_", gaming, new Vector3(-1.5f, 2.5f), new Vector3(0, 3), new Vector3(1.5f, 2.5f));
+        var dirt = Targets("Dirt", gaming, new Vector3(-1, 0), new Vector3(1, 0));
+        var wounds = Targets("Wound", gaming, new Vector3(-1, -1.5f), new Vector3(1, -1.5f));
+        var germs = Targets("Germ", gaming, new Vector3(-2, 1), new Vector3(2, 1));
+        view.lineList = lines.Select(c => c.transform.parent.GetComponent<SpriteRenderer>()).ToArray();
+        foreach (var spot in dirt)
+        {
+            spot.gameObject.AddComponent<HandleTarget>();
+        }
+        foreach (var spot in wounds)
+        {
+            Sprite("Suture", spot.transform.parent, Vector3.zero).color = new Color(1, 1, 1, 0);
+        }
+        var plate = Sprite("Plate", gaming, new Vector3(10, -3));
+        view.plate = plate.gameObject.AddComponent<TweezerPlate>();
+        view.plate.dropPoint = Node("DropPoint", plate.transform, new Vector3(0, 0.3f)).transform;
+        plate.gameObject.SetActive(false);
+
+        var bar = canvas.Find("Left_Anchor/FirstBar");
+        var scissors = Tool("Scissors", bar, 300, view.OnScissorsHover, lines, 4);
+        var soap = Tool("Soap", bar, 150, view.OnSoapToolHover, dirt, 3);
+        var needle = Tool("Needle", bar, 0, view.OnNeedleHover, wounds, 1);
+        var tweezers = Tool("Tweezers", bar, -150, view.OnClapHover, germs, 2);
+        var cookies = Button("Cookies", bar, new Vector2(0, -300), view.OnCookiesClick);
+        ((RectTransform)cookies.transform).sizeDelta = new Vector2(100, 100);
+        var brush = Tool("Brush", bar, 150, view.OnBrushHover, dirt, 2);
+        var ointment = Tool("Ointment", bar, 0, view.OnOintmentHover, wounds, 2);
+        view.tools = new Component[] { scissors, soap, needle, tweezers, cookies }.Select(t => t.gameObject.AddComponent<UIToolCompleteCheck>()).ToArray();
+        view.useToolInOrder = true;
+        foreach (var later in view.tools.Skip(1))
+        {
+            later.SetTouchEnable(false);
+        }
+        var foam = brush.gameObject.AddComponent<FoamCleanTool>();
+        foam.foamPrefab = Sprite("Foam", gaming, Vector3.zero);
+        foam.foamPrefab.gameObject.SetActive(false);
+        foam.foamParent = Node("Foams", gaming, Vector3.zero).transform;
+        view.brushTool = (RectTransform)brush.transform;
+        view.ointmentTool = (RectTransform)ointment.transform;
+        brush.gameObject.SetActive(false);
+        ointment.gameObject.SetActive(false);
+        needle.transform.GetChild(0).gameObject.AddComponent<Armature>();
+        view.ointmentSlot = ToolSlot("OintmentSlot", ointment.transform);
+        view.ointmentFrame = Frames("style", ointment.transform, "ointment", 4);
+        view.clamp1Slot = ToolSlot("Clamp1Slot", tweezers.transform);
+        view.clamp2Slot = ToolSlot("Clamp2Slot", tweezers.transform);
+        view.clampFrame = Frames("style", tweezers.transform, "clamp", 3);
+
+        // The choices: a toggle picks (its name ends in its number) and shows the close button,
+        // which confirms.
+        var close = canvas.Find("Left_Anchor/SecondBar/CloseBtn").gameObject;
+        close.GetComponent<Button>().onClick.AddListener(ui.HideSecondBar);
+        ui.SecondIcons = new[] { Choices("ClampBar", "Clamp", canvas, view.OnClapSelect, close), Choices("StyleBar", "Style", canvas, view.OnOintmentSelect, close) };
+
+        view.progress = UI("Progress", canvas, new Vector2(0, 420), new Vector2(400, 40)).gameObject.AddComponent<ProgressIndicator>();
+        view.progress.fill = UI("Fill", view.progress.transform, Vector2.zero, new Vector2(400, 40), typeof(Image));
+        view.progress.label = UI("Label", view.progress.transform, Vector2.zero, new Vector2(400, 40), typeof(Text)).GetComponent<Text>();
+        view.progress.gameObject.SetActive(false);
+
+        // The cookie game slides in from the right; a cookie that enters an OutArea strip has left it.
+        view.cookiesGame = Node("CookiesGame", view.transform, new Vector3(20, 0)).transform;
+        view.cookiePrefab = Sprite("Cookie", view.cookiesGame, new Vector3(0, -3.5f)).gameObject.AddComponent<CookieController>();
+        view.cookiePrefab.gameObject.AddComponent<CircleCollider2D>();
+        view.cookiePrefab.moveSpeed = 10;
+        view.cookiePrefab.gameObject.SetActive(false);
+        view.mousePosition = Node("MouseCollider", view.cookiesGame, new Vector3(2.5f, 1), typeof(BoxCollider2D)).transform;
+        foreach (var (position, size) in new[] { (new Vector3(0, 6), new Vector2(20, 1)), (new Vector3(0, -6), new Vector2(20, 1)), (new Vector3(-9, 0), new Vector2(1, 14)), (new Vector3(9, 0), new Vector2(1, 14)) })
+        {
+            Node("OutArea", view.cookiesGame, position, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = size;
+        }
+        view.cookiesGame.gameObject.SetActive(false);
+        view.cookiePanel = UI("CookiePanel", canvas, Vector2.zero, new Vector2(1600, 1000), typeof(Image), typeof(CookiePanel));
+        view.cookiePanel.GetComponent<Image>().color = new Color(1, 1, 1, 0);
+        view.cookiePanel.gameObject.SetActive(false);
+        view.handClickTip = canvas.Find("HandClickTip");
+
+        var bottom = UI("BottomText", canvas, new Vector2(0, -400), new Vector2(800, 150), typeof(Image), typeof(StoryBottomText)).GetComponent<StoryBottomText>();
+        bottom.text = UI("Line", bottom.transform, Vector2.zero, new Vector2(800, 150), typeof(Text)).GetComponent<Text>();
+        bottom.gameObject.SetActive(false);
+        view.startStory = Node("StartStory", view.transform, Vector3.zero).AddComponent<LevelStartStory>();
+        view.startStory.lv2_1 = Node("lv2_1", view.startStory.transform, Vector3.zero).AddComponent<Armature>();
+        view.startStory.bottomText = bottom;
+        view.finishStory = Node("FinishStory", view.transform, Vector3.zero).AddComponent<LevelFinishStory>();
+        view.finishStory.lv2_2 = Node("lv2_2", view.finishStory.transform, Vector3.zero).AddComponent<Armature>();
+        view.finishStory.bottomText = bottom;
+    }
+
+    /// <summary>Sprites named prefix1, prefix2, … each with a child collider that a tool works on.</summary>
+    static Collider2D[] Targets(string prefix, Transform parent, params Vector3[] positions)
+    {
+        return positions.Select((p, i) => Node("Spot", Sprite(prefix + (i + 1), parent, p).transform, Vector3.zero, typeof(BoxCollider2D)).GetComponent<Collider2D>()).ToArray();
+    }
+
+    /// <summary>
+    /// A tool in the first bar dragged over its targets; the view reaches its parts by index (part 0
+    /// holds the armature where there is one).
+    /// </summary>
+    static CollisionTriggerTool Tool(string name, Transform bar, float y, UnityAction<CollisionTriggerTool> onHover, Collider2D[] targets, int parts)
+    {
+        var rect = UI(name, bar, new Vector2(0, y), new Vector2(100, 100), typeof(Image), typeof(UGUIDrag), typeof(CollisionTriggerTool));
+        rect.GetComponent<Image>().sprite = new Sprite(name);
+        var tool = rect.GetComponent<CollisionTriggerTool>();
+        tool.targetColliders.AddRange(targets);
+        tool.onHover.AddListener(onHover);
+        for (int i = 0; i < parts; i++)
+        {
+            UI("Part" + i, rect, Vector2.zero, Vector2.zero);
+        }
+        return tool;
+    }
+
+    /// <summary>A slot of the armature in the tool's part 0.</summary>
+    static Slot ToolSlot(string name, Transform tool)
+    {
+        var armature = tool.GetChild(0).GetComponent<Armature>() ?? tool.GetChild(0).gameObject.AddComponent<Armature>();
+        return Node(name, armature.transform, Vector3.zero).AddComponent<Slot>();
+    }
+
+    /// <summary>The tool's part 1, renamed: an image showing one of count frames, hidden.</summary>
+    static DisplaySpriteFrames Frames(string name, Transform tool, string frame, int count)
+    {
+        var part = tool.GetChild(1).gameObject;
+        part.name = name;
+        part.AddComponent<Image>();
+        part.SetActive(false);
+        var frames = part.AddComponent<DisplaySpriteFrames>();
+        frames.frames = Enumerable.Range(0, count).Select(i => new Sprite(frame + i)).ToArray();
+        return frames;
+    }
+
+    /// <summary>A bar of three toggles in a group, named item1 to item3.</summary>
+    static RectTransform Choices(string name, string item, Transform canvas, UnityAction<GameObject> onSelect, GameObject close)
+    {
+        var bar = UI(name, canvas, Vector2.zero, new Vector2(150, 700), typeof(ToggleGroup));
+        for (int i = 1; i <= 3; i++)
+        {
+            var toggle = UI(item + i, bar, new Vector2(0, 400 - 200 * i), new Vector2(100, 100), typeof(Image), typeof(Toggle)).GetComponent<Toggle>();
+            toggle.group = bar.GetComponent<ToggleGroup>();
+            toggle.onValueChanged.AddListener(on =>
+            {
+                if (on)
+                {
+                    onSelect(toggle.gameObject);
+                    close.SetActive(true);
+                }
+            });
+        }
+        return bar;
     }
 }

@@ -14,6 +14,12 @@ public class ProgressIndicator : MonoBehaviour
 
     public void showProgress(string name)
     {
+        if (current != name)
+        {
+            // Another tool's bar: it starts empty, not at the last tool's value.
+            value = 0;
+            fill.localScale = new Vector3(0, 1, 1);
+        }
         current = name;
         label.text = name;
         gameObject.SetActive(true);

@@ -95,6 +95,7 @@ public class Level2Tests
         Assert.True(Done("Tweezers"));
 
         play.Run("tap Cookies", "wait 2");
+        Assert.Equal(0, Fed);
         for (int hit = 1; hit < 8; hit++)
         {
             play.Run("tap MouseCollider", "wait 2.5");

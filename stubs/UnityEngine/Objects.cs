@@ -312,7 +312,13 @@ namespace UnityEngine
                     var nl = (IList)Activator.CreateInstance(value.GetType());
                     foreach (var item in l) nl.Add(Remap(item, map));
                     return nl;
-                case Events.UnityEventBase e: return e.CloneWith(target => target is Object o && map.TryGetValue(o, out var m) ? m : target);
+                case Events.UnityEventBase e: return e.CloneWith(target => Remap(target, map));
+                // A listener's closure: a copy whose captured objects point at the copies, as a
+                // persistent call's object argument does.
+                case object c when c.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute)):
+                    var nc = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(c.GetType());
+                    foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) f.SetValue(nc, Remap(f.GetValue(c), map));
+                    return nc;
                 default: return value;
             }
         }

@@ -216,6 +216,7 @@ public class MakeSoupPopup : BasePopUp
         {
             var r = soup.color;
             r.a -= 0.25f;
+            soup.color = r;
             fill.SetActive(true);
         }
         else if(tool.currentCollider.gameObject.name == "plate" && fill.activeSelf)

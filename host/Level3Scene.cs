@@ -25,7 +25,7 @@ public static partial class Scenes
     /// </summary>
     static void BuildLevel3()
     {
-        var (page, ui, view) = LevelPage<LevelPageManager, GameUIController, GameViewController>();
+        var (_, ui, view) = LevelPage<LevelPageManager, GameUIController, GameViewController>();
         var canvas = ui.transform;
         var bottom = UI("BottomText", canvas, new Vector2(0, -400), new Vector2(800, 150), typeof(Image), typeof(StoryBottomText)).GetComponent<StoryBottomText>();
         bottom.text = UI("Line", bottom.transform, Vector2.zero, Vector2.zero, typeof(Text)).GetComponent<Text>();

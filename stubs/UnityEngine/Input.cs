@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's input: one pointer that the host moves and presses. On press the
 // topmost UI raycast target under it gets the UI events (down, up, click, drag, bubbling up to the
 // first parent with a handler); if there is none, the topmost 2D collider gets OnMouseDown, then
-// OnMouseDrag each frame held, then OnMouseUp.
+// OnMouseDrag each frame held, then OnMouseUp. An EventTrigger passes drag events on to the scene's
+// callbacks.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -131,7 +132,8 @@ namespace UnityEngine
 
 namespace UnityEngine.EventSystems
 {
-    public class PointerEventData
+    public class BaseEventData { }
+    public class PointerEventData : BaseEventData
     {
         public Vector2 position;
         public Vector2 pressPosition;
@@ -143,6 +145,27 @@ namespace UnityEngine.EventSystems
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+
+    public enum EventTriggerType { BeginDrag, EndDrag }
+
+    /// <summary>Raises the callbacks of its entries for the drag events it gets.</summary>
+    public class EventTrigger : MonoBehaviour, IBeginDragHandler, IEndDragHandler
+    {
+        public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+        public List<Entry> triggers = new List<Entry>();
+
+        void Raise(EventTriggerType id, BaseEventData data)
+        {
+            foreach (var entry in triggers.Where(e => e.eventID == id).ToList()) entry.callback.Invoke(data);
+        }
+        public void OnBeginDrag(PointerEventData eventData) => Raise(EventTriggerType.BeginDrag, eventData);
+        public void OnEndDrag(PointerEventData eventData) => Raise(EventTriggerType.EndDrag, eventData);
+    }
 }
 
 namespace UnityEngine.Events

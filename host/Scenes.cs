@@ -150,8 +150,8 @@ public static partial class Scenes
 
     /// <summary>
     /// What every play level's page looks up: the three particles, the page manager, the game view
-    /// and the canvas holding the UI controller with its top buttons, hand hints and (withBars) the
-    /// first bar and the second bar's scroll content and close button.
+    /// and the canvas holding the UI controller with its top buttons, the stories' bottom text, hand
+    /// hints and (withBars) the first bar and the second bar's scroll content and close button.
     /// </summary>
     public static (TPage page, TUI ui, TView view) LevelPage<TPage, TUI, TView>(bool withBars = true)
         where TPage : Component where TUI : Component where TView : Component
@@ -177,6 +177,9 @@ public static partial class Scenes
             UI("Content", viewport, Vector2.zero, new Vector2(150, 700));
             UI("CloseBtn", second, new Vector2(0, -380), new Vector2(120, 60), typeof(Image), typeof(Button)).gameObject.SetActive(false);
         }
+        var bottom = UI("BottomText", canvas, new Vector2(0, -400), new Vector2(800, 150), typeof(Image), typeof(StoryBottomText));
+        bottom.GetComponent<StoryBottomText>().text = UI("Line", bottom, Vector2.zero, Vector2.zero, typeof(Text)).GetComponent<Text>();
+        bottom.gameObject.SetActive(false);
         var handTip = UI("HandUITip", canvas, Vector2.zero, Vector2.zero);
         UI("Hand", handTip, Vector2.zero, new Vector2(80, 80), typeof(Image)).GetComponent<Image>().raycastTarget = false;
         handTip.gameObject.SetActive(false);

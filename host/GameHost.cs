@@ -27,6 +27,8 @@ public class GameHost
     {
         Debug.output = line => output.WriteLine(line);
         Engine.Reset();
+        // A fixed seed, so that a session replays the same.
+        UnityEngine.Random.InitState(0);
         PluginManager.Reset();
         BasePageManager.sharedData.Clear();
         PlayerPrefs.path = prefsPath;

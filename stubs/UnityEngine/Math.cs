@@ -136,7 +136,9 @@ namespace UnityEngine
 
     public static class Random
     {
-        static readonly System.Random generator = new System.Random();
+        static System.Random generator = new System.Random();
+        /// <summary>A fixed seed: the same calls give the same numbers again.</summary>
+        public static void InitState(int seed) => generator = new System.Random(seed);
         /// <summary>Integers: min inclusive, max exclusive.</summary>
         public static int Range(int min, int max) => max <= min ? min : generator.Next(min, max);
         /// <summary>Floats: both ends inclusive.</summary>

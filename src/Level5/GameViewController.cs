@@ -173,6 +173,7 @@ namespace Level5
                 if (Vector2.Distance(enemyList[i].position, player.transform.position) < 2)
                 {
                     DestroyObj(enemyList[i].gameObject);
+                    enemyList.RemoveAt(i--);
                     CreateEnemy();
                 }
             }

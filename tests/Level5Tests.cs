@@ -61,7 +61,7 @@ public class Level5Tests
         Assert.Equal(new Vector3(0, -2), bubble.position);
 
         // An enemy ends the run at once; Continue clears the enemies near the bubble.
-        var enemy = View.mover.Cast<Transform>().First(t => t.tag == "Enemy" && t.position.y > -2);
+        var enemy = View.mover.Cast<Transform>().First(t => t.tag == "Enemy" && t.position.y > -2 && t.position.y < 4);
         play.Run("down Player", "move " + At(enemy.position), "up", "wait 1.5");
         Assert.NotNull(Play.Find("LosePanel"));
         Assert.DoesNotContain("LV5/broken", play.Output);

@@ -1,10 +1,54 @@
+using Bone2D;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>The Level6 scene and the prefabs only it loads.</summary>
 public static partial class Scenes
 {
     static void RegisterLevel6()
     {
+        SceneManager.Register("Level6", BuildLevel6);
+        Resources.Register("MagicParticle", () => Node("MagicParticle", null, Vector3.zero, typeof(ParticleSystem)));
+    }
+
+    /// <summary>
+    /// The finish page: the page, the game view with the story's armature, and the canvas with the
+    /// top buttons, the story's bottom text and SkipBtn, and the teaser panel "next" (its text,
+    /// background, sliding display, the button that starts it and SkipNextBtn).
+    /// </summary>
+    static void BuildLevel6()
+    {
+        var page = Node("FinishPageManager", null, Vector3.zero).AddComponent<FinishPageManager>();
+        var view = Node("GameView", null, Vector3.zero).AddComponent<FinishGameViewController>();
+        var story = Node("Level6Story", view.transform, Vector3.zero).AddComponent<Level6Story>();
+        story.lv6_1 = Node("lv6_1", story.transform, Vector3.zero).AddComponent<Armature>();
+        view.story = story;
+        page.gameViewController = view;
+
+        var canvas = Canvas();
+        var ui = canvas.gameObject.AddComponent<FinishUIController>();
+        var top = UI("Top_Anchor", canvas, new Vector2(0, 500), Vector2.zero);
+        ui.btnHome = UI("HomeBtn", top, new Vector2(-250, 60), new Vector2(100, 100), typeof(Image));
+        ui.btnStore = UI("StoreBtn", top, new Vector2(0, 60), new Vector2(100, 100), typeof(Image));
+        ui.btnMoregame = UI("MoreBtnInGame", top, new Vector2(250, 60), new Vector2(100, 100), typeof(Image));
+        page.uiController = ui;
+
+        var bottom = UI("BottomText", canvas, new Vector2(0, -400), new Vector2(800, 150), typeof(Image), typeof(StoryBottomText));
+        story.bottomText = bottom.GetComponent<StoryBottomText>();
+        story.bottomText.text = UI("Line", bottom, Vector2.zero, Vector2.zero, typeof(Text)).GetComponent<Text>();
+        bottom.gameObject.SetActive(false);
+        Button("SkipBtn", canvas, new Vector2(400, -400), story.SkipAll);
+
+        // The teaser: its background with the display that slides one 768-unit page a line and
+        // the typed text, the button that starts the narration and the skip button.
+        story.next = UI("next", canvas, Vector2.zero, Vector2.zero);
+        story.nextBG = UI("NextBG", story.next, Vector2.zero, new Vector2(768, 500), typeof(Image)).GetComponent<Image>();
+        story.nextDisplay = UI("NextDisplay", story.nextBG.transform, Vector2.zero, new Vector2(768 * 6, 500));
+        story.nextText = UI("NextText", story.nextBG.transform, new Vector2(0, -200), new Vector2(700, 100), typeof(Text)).GetComponent<Text>();
+        story.nextBG.gameObject.SetActive(false);
+        Button("NextBtn", story.next, new Vector2(0, -300), story.OnNext);
+        UI("SkipNextBtn", story.next, new Vector2(400, -400), new Vector2(120, 60), typeof(Image), typeof(UITouchScale));
+        story.next.gameObject.SetActive(false);
     }
 }

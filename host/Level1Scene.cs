@@ -31,15 +31,11 @@ public static partial class Scenes
         view.preTip = Hide(UI("PreTip", canvas, Vector2.zero, new Vector2(1000, 1000), typeof(Image))).GetComponent<Image>();
         view.preTipText = UI("PreTipText", view.preTip.transform, Vector2.zero, new Vector2(600, 100), typeof(Text)).GetComponent<Text>();
         view.typeAudio = Hide(Node("TypeAudio", view.transform, Vector3.zero).transform).gameObject;
-        var bottom = Hide(UI("BottomText", canvas, new Vector2(0, -400), new Vector2(800, 150), typeof(Image), typeof(StoryBottomText))).GetComponent<StoryBottomText>();
-        bottom.text = UI("Line", bottom.transform, Vector2.zero, Vector2.zero, typeof(Text)).GetComponent<Text>();
-        view.startStory = Node("StartStory", view.transform, Vector3.zero).AddComponent<LevelStartStory>();
-        view.startStory.bottomText = bottom;
+        view.startStory = Story<LevelStartStory>("StartStory", view, canvas);
         view.startStory.lv1_1 = Bones("lv1_1", view.startStory.transform, Vector3.zero);
-        var finish = view.finishStory = Node("FinishStory", view.transform, Vector3.zero).AddComponent<LevelFinishStory>();
+        var finish = view.finishStory = Story<LevelFinishStory>("FinishStory", view, canvas);
         finish.enabled = false;
         finish.transform.localScale = Vector3.zero;
-        finish.bottomText = bottom;
         finish.lv1_2 = Bones("lv1_2", finish.transform, Vector3.zero);
         finish.lv1_3 = Bones("lv1_3", finish.transform, Vector3.zero);
         finish.paopao = Hide(Node("Paopao", finish.transform, Vector3.up).transform).gameObject;
@@ -89,14 +85,14 @@ public static partial class Scenes
             var target = HitBox("LogTarget" + (i + 1), ghost.transform, Vector3.zero);
             Node("Glow", target.transform, Vector3.zero);
             view.woodTargetPos[i] = Node("LogPos" + (i + 1), view.fireGroup, new Vector3(-0.6f + 0.4f * i, 0)).transform;
-            var wood = DragTool("Wood" + (i + 1), canvas, new Vector2(-200, -150), new Vector2(100, 100), view.OnWoodHover, target);
+            var wood = DragTool("Wood" + (i + 1), canvas, new Vector2(-200, -150), new Vector2(100, 100), view.OnWoodHover, target).transform;
             wood.localScale = Vector3.zero;
             view.woodTools[i] = Hide(wood);
         }
 
         view.bottle = Hide(Bones("Bottle", gaming, new Vector3(-7, -1.25f))).transform;
         var spoonTarget = HitBox("SpoonTarget", view.bottle, new Vector3(0.16f, 0));
-        view.spoonTool = Hide(DragTool("SpoonTool", canvas, new Vector2(550, -100), new Vector2(100, 100), view.OnSpoonHover, spoonTarget));
+        view.spoonTool = Hide((RectTransform)DragTool("SpoonTool", canvas, new Vector2(550, -100), new Vector2(100, 100), view.OnSpoonHover, spoonTarget).transform);
         Bones("Spoon", view.spoonTool, Vector3.zero);
         view.soonParticle = Particles("SpoonParticle", view.bottle, Vector3.up);
 
@@ -116,47 +112,28 @@ public static partial class Scenes
         leg.onComplete.AddListener(view.OnEricChangeComplete);
         view.legDrag = Hide(leg.transform);
 
-        var progress = view.progress = Hide(UI("Progress", canvas, new Vector2(0, 420), new Vector2(400, 40), typeof(ProgressIndicator))).GetComponent<ProgressIndicator>();
-        progress.fill = UI("Fill", progress.transform, Vector2.zero, new Vector2(400, 40), typeof(Image));
-        progress.label = UI("Label", progress.transform, Vector2.zero, new Vector2(400, 40), typeof(Text)).GetComponent<Text>();
+        view.progress = Progress(canvas, new Vector2(0, 420), new Vector2(400, 40));
 
         var stick = DragTool("StickTool", firstBar, new Vector2(0, 0), new Vector2(100, 100), view.OnStickHover, grindTarget);
-        for (int i = 0; i < 3; i++)
-        {
-            Node("Stick" + i, stick, Vector3.zero);
-        }
+        Parts(stick.transform, 3);
         var water = DragTool("WaterTool", firstBar, new Vector2(0, -300), new Vector2(100, 100), view.OnWaterHover, potTarget);
-        Bones("Water", water, Vector3.zero);
-        view.tools = new[]
-        {
-            BarTool(DragTool("SprinkTool", firstBar, new Vector2(0, 300), new Vector2(100, 100), view.OnSprinkHover, dirt), 0),
-            BarTool((RectTransform)Button("HerbTool", firstBar, new Vector2(0, 150), view.OnHerbClick).transform, 1),
-            BarTool(stick, 2),
-            BarTool(UI("WoodTool", firstBar, new Vector2(0, -150), Vector2.zero, typeof(Image), typeof(UGUIDrag), typeof(CollisionTriggerTool)), 3),
-            BarTool(water, 4),
-        };
-        view.medicineTool = Hide(DragTool("MedicineTool", firstBar, new Vector2(0, -300), new Vector2(100, 100), view.OnMedicineToolHover, legTarget));
+        Bones("Water", water.transform, Vector3.zero);
+        var herb = Button("HerbTool", firstBar, new Vector2(0, 150), view.OnHerbClick);
+        ((RectTransform)herb.transform).sizeDelta = new Vector2(100, 100);
+        view.tools = ToolsInOrder(
+            DragTool("SprinkTool", firstBar, new Vector2(0, 300), new Vector2(100, 100), view.OnSprinkHover, dirt), herb, stick,
+            UI("WoodTool", firstBar, new Vector2(0, -150), new Vector2(100, 100), typeof(Image), typeof(UGUIDrag), typeof(CollisionTriggerTool)), water);
+        view.medicineTool = Hide(DragTool("MedicineTool", firstBar, new Vector2(0, -300), new Vector2(100, 100), view.OnMedicineToolHover, legTarget).transform);
         Bones("Medicine", view.medicineTool, Vector3.zero);
 
         // The colour choices: a choice shows the second bar's close button, which confirms; the
         // last two are locked behind all content.
-        var close = canvas.Find("Left_Anchor/SecondBar/CloseBtn").gameObject;
-        close.GetComponent<Button>().onClick.AddListener(ui.HideSecondBar);
-        var colours = UI("Colours", canvas, new Vector2(2000, 2000), new Vector2(150, 700), typeof(ToggleGroup));
+        canvas.Find("Left_Anchor/SecondBar/CloseBtn").GetComponent<Button>().onClick.AddListener(ui.HideSecondBar);
+        var colours = Choices("Colours", canvas, "Water", 5, view.OnWaterSelect);
         for (int i = 1; i <= 5; i++)
         {
-            var choice = UI("Water" + i, colours, new Vector2(0, 360 - 120 * i), new Vector2(100, 100), typeof(Image), typeof(Toggle), typeof(ToolIconButton));
-            var toggle = choice.GetComponent<Toggle>();
-            toggle.group = colours.GetComponent<ToggleGroup>();
-            toggle.onValueChanged.AddListener(on =>
-            {
-                if (on)
-                {
-                    view.OnWaterSelect(choice.gameObject);
-                    close.SetActive(true);
-                }
-            });
-            var lockable = choice.GetComponent<ToolIconButton>();
+            var choice = colours.GetChild(i - 1);
+            var lockable = choice.gameObject.AddComponent<ToolIconButton>();
             lockable.isLocked = i > 3;
             lockable.iapShopType = IapPopUp.IapShopType.All_Content;
             lockable.lockIcon = UI("Lock", choice, new Vector2(30, -30), new Vector2(40, 40), typeof(Image)).gameObject;
@@ -193,7 +170,7 @@ public static partial class Scenes
             {
                 Node("Piece" + j, popup.cutSlots[i].transform, Vector3.zero);
             }
-            var herb = DragTool("HerbLeaf" + (i + 1), root, new Vector2(-3.5f, 1.5f - 1.5f * i), new Vector2(1, 1), popup.OnHerbHover, board);
+            var herb = (RectTransform)DragTool("HerbLeaf" + (i + 1), root, new Vector2(-3.5f, 1.5f - 1.5f * i), new Vector2(1, 1), popup.OnHerbHover, board).transform;
             firstHerb = firstHerb ?? herb;
             popup.pos[i] = Node("HerbPos" + (i + 1), root, new Vector3(-0.3f + 0.8f * i, 0)).transform;
             popup.herbStyle[i] = UI("Style" + (i + 1), popup.tip.transform, new Vector2(0.8f * i, 0), new Vector2(0.6f, 0.6f), typeof(Image)).GetComponent<Image>();
@@ -210,44 +187,5 @@ public static partial class Scenes
         popup.endTarget = board.transform;
         popup.toolParticle = Particles("ToolParticle", popup.bowl, Vector3.zero);
         return popup.gameObject;
-    }
-
-    /// <summary>Sets an object inactive and hands it back.</summary>
-    static T Hide<T>(T part) where T : Component
-    {
-        part.gameObject.SetActive(false);
-        return part;
-    }
-
-    static Armature Bones(string name, Transform parent, Vector3 position) =>
-        Node(name, parent, position, typeof(Armature)).GetComponent<Armature>();
-
-    static ParticleSystem Particles(string name, Transform parent, Vector3 position) =>
-        Node(name, parent, position, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-
-    static Collider2D HitBox(string name, Transform parent, Vector3 position) =>
-        Node(name, parent, position, typeof(BoxCollider2D)).GetComponent<Collider2D>();
-
-    /// <summary>A UI tool that is dragged over its target colliders; a hover calls onHover.</summary>
-    static RectTransform DragTool(string name, Transform parent, Vector2 position, Vector2 size, UnityAction<CollisionTriggerTool> onHover, params Collider2D[] targets)
-    {
-        var tool = UI(name, parent, position, size, typeof(Image), typeof(UGUIDrag), typeof(CollisionTriggerTool));
-        tool.GetComponent<Image>().sprite = new Sprite(name);
-        var trigger = tool.GetComponent<CollisionTriggerTool>();
-        trigger.targetColliders.AddRange(targets);
-        trigger.onHover.AddListener(onHover);
-        return tool;
-    }
-
-    /// <summary>A first-bar tool with its done mark; in order, only the first takes touches at the start.</summary>
-    static UIToolCompleteCheck BarTool(RectTransform tool, int index)
-    {
-        tool.sizeDelta = new Vector2(100, 100);
-        var check = tool.gameObject.AddComponent<UIToolCompleteCheck>();
-        var mark = Hide(UI("Done", tool, new Vector2(30, -30), new Vector2(40, 40), typeof(Image)));
-        mark.GetComponent<Image>().raycastTarget = false;
-        check.completeMark = mark.gameObject;
-        check.SetTouchEnable(index == 0);
-        return check;
     }
 }

@@ -55,12 +55,8 @@ public static partial class Scenes
         ((RectTransform)cookies.transform).sizeDelta = new Vector2(100, 100);
         var brush = Tool("Brush", bar, 150, view.OnBrushHover, dirt, 2);
         var ointment = Tool("Ointment", bar, 0, view.OnOintmentHover, wounds, 2);
-        view.tools = new Component[] { scissors, soap, needle, tweezers, cookies }.Select(t => t.gameObject.AddComponent<UIToolCompleteCheck>()).ToArray();
+        view.tools = ToolsInOrder(scissors, soap, needle, tweezers, cookies);
         view.useToolInOrder = true;
-        foreach (var later in view.tools.Skip(1))
-        {
-            later.SetTouchEnable(false);
-        }
         var foam = brush.gameObject.AddComponent<FoamCleanTool>();
         foam.foamPrefab = Sprite("Foam", gaming, Vector3.zero);
         foam.foamPrefab.gameObject.SetActive(false);
@@ -78,14 +74,10 @@ public static partial class Scenes
 
         // The choices: a toggle picks (its name ends in its number) and shows the close button,
         // which confirms.
-        var close = canvas.Find("Left_Anchor/SecondBar/CloseBtn").gameObject;
-        close.GetComponent<Button>().onClick.AddListener(ui.HideSecondBar);
-        ui.SecondIcons = new[] { Choices("ClampBar", "Clamp", canvas, view.OnClapSelect, close), Choices("StyleBar", "Style", canvas, view.OnOintmentSelect, close) };
+        canvas.Find("Left_Anchor/SecondBar/CloseBtn").GetComponent<Button>().onClick.AddListener(ui.HideSecondBar);
+        ui.SecondIcons = new[] { Choices("ClampBar", canvas, "Clamp", 3, view.OnClapSelect), Choices("StyleBar", canvas, "Style", 3, view.OnOintmentSelect) };
 
-        view.progress = UI("Progress", canvas, new Vector2(0, 420), new Vector2(400, 40)).gameObject.AddComponent<ProgressIndicator>();
-        view.progress.fill = UI("Fill", view.progress.transform, Vector2.zero, new Vector2(400, 40), typeof(Image));
-        view.progress.label = UI("Label", view.progress.transform, Vector2.zero, new Vector2(400, 40), typeof(Text)).GetComponent<Text>();
-        view.progress.gameObject.SetActive(false);
+        view.progress = Progress(canvas, new Vector2(0, 420), new Vector2(400, 40));
 
         // The cookie game slides in from the right; a cookie that enters an OutArea strip has left it.
         view.cookiesGame = Node("CookiesGame", view.transform, new Vector3(20, 0)).transform;
@@ -104,15 +96,10 @@ public static partial class Scenes
         view.cookiePanel.gameObject.SetActive(false);
         view.handClickTip = canvas.Find("HandClickTip");
 
-        var bottom = UI("BottomText", canvas, new Vector2(0, -400), new Vector2(800, 150), typeof(Image), typeof(StoryBottomText)).GetComponent<StoryBottomText>();
-        bottom.text = UI("Line", bottom.transform, Vector2.zero, new Vector2(800, 150), typeof(Text)).GetComponent<Text>();
-        bottom.gameObject.SetActive(false);
-        view.startStory = Node("StartStory", view.transform, Vector3.zero).AddComponent<LevelStartStory>();
-        view.startStory.lv2_1 = Node("lv2_1", view.startStory.transform, Vector3.zero).AddComponent<Armature>();
-        view.startStory.bottomText = bottom;
-        view.finishStory = Node("FinishStory", view.transform, Vector3.zero).AddComponent<LevelFinishStory>();
-        view.finishStory.lv2_2 = Node("lv2_2", view.finishStory.transform, Vector3.zero).AddComponent<Armature>();
-        view.finishStory.bottomText = bottom;
+        view.startStory = Story<LevelStartStory>("StartStory", view, canvas);
+        view.startStory.lv2_1 = Bones("lv2_1", view.startStory.transform, Vector3.zero);
+        view.finishStory = Story<LevelFinishStory>("FinishStory", view, canvas);
+        view.finishStory.lv2_2 = Bones("lv2_2", view.finishStory.transform, Vector3.zero);
     }
 
     /// <summary>Sprites named prefix1, prefix2, … each with a child collider that a tool works on.</summary>
@@ -127,15 +114,8 @@ public static partial class Scenes
     /// </summary>
     static CollisionTriggerTool Tool(string name, Transform bar, float y, UnityAction<CollisionTriggerTool> onHover, Collider2D[] targets, int parts)
     {
-        var rect = UI(name, bar, new Vector2(0, y), new Vector2(100, 100), typeof(Image), typeof(UGUIDrag), typeof(CollisionTriggerTool));
-        rect.GetComponent<Image>().sprite = new Sprite(name);
-        var tool = rect.GetComponent<CollisionTriggerTool>();
-        tool.targetColliders.AddRange(targets);
-        tool.onHover.AddListener(onHover);
-        for (int i = 0; i < parts; i++)
-        {
-            UI("Part" + i, rect, Vector2.zero, Vector2.zero);
-        }
+        var tool = DragTool(name, bar, new Vector2(0, y), new Vector2(100, 100), onHover, targets);
+        Parts(tool.transform, parts);
         return tool;
     }
 
@@ -156,25 +136,5 @@ public static partial class Scenes
         var frames = part.AddComponent<DisplaySpriteFrames>();
         frames.frames = Enumerable.Range(0, count).Select(i => new Sprite(frame + i)).ToArray();
         return frames;
-    }
-
-    /// <summary>A bar of three toggles in a group, named item1 to item3.</summary>
-    static RectTransform Choices(string name, string item, Transform canvas, UnityAction<GameObject> onSelect, GameObject close)
-    {
-        var bar = UI(name, canvas, Vector2.zero, new Vector2(150, 700), typeof(ToggleGroup));
-        for (int i = 1; i <= 3; i++)
-        {
-            var toggle = UI(item + i, bar, new Vector2(0, 400 - 200 * i), new Vector2(100, 100), typeof(Image), typeof(Toggle)).GetComponent<Toggle>();
-            toggle.group = bar.GetComponent<ToggleGroup>();
-            toggle.onValueChanged.AddListener(on =>
-            {
-                if (on)
-                {
-                    onSelect(toggle.gameObject);
-                    close.SetActive(true);
-                }
-            });
-        }
-        return bar;
     }
 }

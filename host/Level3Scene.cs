@@ -27,15 +27,10 @@ public static partial class Scenes
     {
         var (_, ui, view) = LevelPage<LevelPageManager, GameUIController, GameViewController>();
         var canvas = ui.transform;
-        var bottom = UI("BottomText", canvas, new Vector2(0, -400), new Vector2(800, 150), typeof(Image), typeof(StoryBottomText)).GetComponent<StoryBottomText>();
-        bottom.text = UI("Line", bottom.transform, Vector2.zero, Vector2.zero, typeof(Text)).GetComponent<Text>();
-        bottom.gameObject.SetActive(false);
-        view.startStory = Node("StartStory", view.transform, Vector3.zero).AddComponent<LevelStartStory>();
-        view.startStory.bottomText = bottom;
-        view.startStory.lv3_1 = Node("lv3_1", view.startStory.transform, Vector3.zero).AddComponent<Armature>();
-        view.finishStory = Node("FinishStory", view.transform, Vector3.zero).AddComponent<LevelFinishStory>();
-        view.finishStory.bottomText = bottom;
-        view.finishStory.lv3_2 = Node("lv3_2", view.finishStory.transform, Vector3.zero).AddComponent<Armature>();
+        view.startStory = Story<LevelStartStory>("StartStory", view, canvas);
+        view.startStory.lv3_1 = Bones("lv3_1", view.startStory.transform, Vector3.zero);
+        view.finishStory = Story<LevelFinishStory>("FinishStory", view, canvas);
+        view.finishStory.lv3_2 = Bones("lv3_2", view.finishStory.transform, Vector3.zero);
 
         // The play area slides 7.6 to the left when the story ends.
         view.gaming = Node("Gaming", view.transform, Vector3.zero).transform;
@@ -46,7 +41,7 @@ public static partial class Scenes
         var cup = HitArea("Cup", view.gaming, new Vector3(7.6f, 1), new Vector2(1, 1), typeof(Armature));
         view.cupArmature = cup.GetComponent<Armature>();
         view.bottleAfterSlot = Node("BottleAfter", cup.transform, Vector3.zero).AddComponent<Slot>();
-        view.juiceParticle = Node("JuiceParticle", cup.transform, new Vector3(0, 0.5f), typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        view.juiceParticle = Particles("JuiceParticle", cup.transform, new Vector3(0, 0.5f));
         view.pourwater = Node("PourWater", view.gaming, new Vector3(7.6f, 1.5f));
         view.pourwater.SetActive(false);
         view.matchParent = Node("MatchPlace", view.gaming, new Vector3(6.1f, 1.5f)).transform;
@@ -95,19 +90,8 @@ public static partial class Scenes
         view.juiceSlot = Node("JuiceSlot", bottle, Vector3.zero).AddComponent<Slot>();
 
         // The bottle bar: choosing a bottle shows the second bar's close button, which confirms.
-        var closeBtn = canvas.Find("Left_Anchor/SecondBar/CloseBtn");
-        closeBtn.GetComponent<Button>().onClick.AddListener(ui.HideSecondBar);
-        var bottles = ToggleBar("BottleBar", canvas, "Juice", 3, new Vector2(0, -150), toggle =>
-        {
-            toggle.onValueChanged.AddListener(on => view.OnBottleSelect(toggle.gameObject));
-            toggle.onValueChanged.AddListener(closeBtn.gameObject.SetActive);
-        });
-        var group = bottles.gameObject.AddComponent<ToggleGroup>();
-        foreach (var toggle in bottles.GetComponentsInChildren<Toggle>())
-        {
-            toggle.group = group;
-        }
-        ui.SecondIcons = new[] { bottles };
+        canvas.Find("Left_Anchor/SecondBar/CloseBtn").GetComponent<Button>().onClick.AddListener(ui.HideSecondBar);
+        ui.SecondIcons = new[] { Choices("BottleBar", canvas, "Juice", 3, view.OnBottleSelect) };
     }
 
     /// <summary>Knife onto the cucumber and the tomato, the pieces into the bowl, dressing, spoon.</summary>
@@ -161,9 +145,9 @@ public static partial class Scenes
         popup.switchBtn.gameObject.SetActive(false);
         popup.handClickTip = UI("ClickTip", popup.cook, new Vector2(-100, -200), new Vector2(80, 80)).gameObject;
         popup.handClickTip.SetActive(false);
-        popup.steamPtc = Node("Steam", pot.transform, new Vector3(0, 150), typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        popup.steamPtc = Particles("Steam", pot.transform, new Vector3(0, 150));
         popup.steamPtc.gameObject.SetActive(false);
-        popup.progress = Progress(panel);
+        popup.progress = Progress(panel, new Vector2(0, 300), new Vector2(400, 40));
 
         popup.bottomUI = UI("BottomUI", panel, new Vector2(800, -380), new Vector2(900, 150));
         popup.bottomUI.gameObject.SetActive(false);
@@ -237,7 +221,7 @@ public static partial class Scenes
         popup.clickTip.gameObject.SetActive(false);
         popup.steamPtc = Node("Steam", pan.transform, new Vector3(0, 150), typeof(ParticleSystem));
         popup.steamPtc.SetActive(false);
-        popup.progress = Progress(panel);
+        popup.progress = Progress(panel, new Vector2(0, 300), new Vector2(400, 40));
 
         popup.plate = HitArea("plate", panel, new Vector3(-800, -250), new Vector2(300, 150)).transform;
         popup.plate.gameObject.SetActive(false);
@@ -273,16 +257,6 @@ public static partial class Scenes
         return (popup, panel);
     }
 
-    /// <summary>A UI tool dragged onto its target colliders; hovering one calls onHover.</summary>
-    static CollisionTriggerTool DragTool(string name, Transform parent, Vector2 position, Vector2 size, UnityAction<CollisionTriggerTool> onHover, params Collider2D[] targets)
-    {
-        var tool = UI(name, parent, position, size, typeof(Image), typeof(UGUIDrag), typeof(CollisionTriggerTool)).GetComponent<CollisionTriggerTool>();
-        tool.GetComponent<Image>().sprite = new Sprite(name);
-        tool.targetColliders.AddRange(targets);
-        tool.onHover.AddListener(onHover);
-        return tool;
-    }
-
     /// <summary>A placeholder sprite with a box collider of the given size, in its parent's units.</summary>
     static BoxCollider2D HitArea(string name, Transform parent, Vector3 position, Vector2 size, params Type[] components)
     {
@@ -314,15 +288,5 @@ public static partial class Scenes
         var sprite = Sprite(name, parent, Vector3.zero);
         sprite.color = new Color(1, 1, 1, 0);
         return sprite;
-    }
-
-    /// <summary>A hidden progress bar with its fill and label.</summary>
-    static ProgressIndicator Progress(Transform panel)
-    {
-        var progress = UI("Progress", panel, new Vector2(0, 300), new Vector2(400, 40)).gameObject.AddComponent<ProgressIndicator>();
-        progress.fill = UI("Bar", progress.transform, Vector2.zero, new Vector2(400, 40), typeof(Image));
-        progress.label = UI("Label", progress.transform, Vector2.zero, Vector2.zero, typeof(Text)).GetComponent<Text>();
-        progress.gameObject.SetActive(false);
-        return progress;
     }
 }

@@ -26,13 +26,10 @@ public static partial class Scenes
         var (_, ui, view) = LevelPage<LevelPageManager, GameUIController, GameViewController>();
         var canvas = ui.transform;
         var bar = canvas.Find("Left_Anchor/FirstBar");
-        var bottom = canvas.Find("BottomText").GetComponent<StoryBottomText>();
-        view.startStory = Node("StartStory", null, Vector3.zero).AddComponent<LevelStartStory>();
-        view.startStory.lv4 = Node("lv4", view.startStory.transform, Vector3.zero).AddComponent<Armature>();
-        view.startStory.bottomText = bottom;
-        view.finishStory = Node("FinishStory", null, Vector3.zero).AddComponent<LevelFinishStory>();
-        view.finishStory.lv4_1 = Node("lv4_1", view.finishStory.transform, Vector3.zero).AddComponent<Armature>();
-        view.finishStory.bottomText = bottom;
+        view.startStory = Story<LevelStartStory>("StartStory", view, canvas);
+        view.startStory.lv4 = Bones("lv4", view.startStory.transform, Vector3.zero);
+        view.finishStory = Story<LevelFinishStory>("FinishStory", view, canvas);
+        view.finishStory.lv4_1 = Bones("lv4_1", view.finishStory.transform, Vector3.zero);
         view.progress = Progress(canvas, new Vector2(0, 420), new Vector2(300, 30));
         view.useToolInOrder = true;
 
@@ -125,12 +122,7 @@ public static partial class Scenes
         hammer.GetComponent<Button>().onClick.AddListener(() => view.OnHammerClick(hammer));
         var magnet = DragTool("MagnetTool", bar, new Vector2(0, -300), new Vector2(100, 100), view.OnMagnetHover, magnetTarget);
         Parts(magnet.transform, 3);
-        view.tools = new Component[] { compassTool, decoration, directions[0], hammer, magnet }
-            .Select(t => t.gameObject.AddComponent<UIToolCompleteCheck>()).ToArray();
-        for (int i = 1; i < view.tools.Length; i++)
-        {
-            view.tools[i].SetTouchEnable(false);
-        }
+        view.tools = ToolsInOrder(compassTool, decoration, directions[0], hammer, magnet);
         view.directionTools = directions.Skip(1).Select(d => (RectTransform)d.transform).ToList();
         view.directionTools.ForEach(d => d.gameObject.SetActive(false));
 
@@ -149,17 +141,8 @@ public static partial class Scenes
         scissors.gameObject.SetActive(false);
 
         // The decoration panel: choosing a frame shows the second bar's close button, which confirms.
-        var close = canvas.Find("Left_Anchor/SecondBar/CloseBtn");
-        close.GetComponent<Button>().onClick.AddListener(ui.HideSecondBar);
-        var frames = UI("Frames", canvas, Vector2.zero, new Vector2(150, 450), typeof(ToggleGroup));
-        for (int i = 1; i <= 3; i++)
-        {
-            var toggle = UI("frame" + i, frames, new Vector2(0, 300 - 150 * i), new Vector2(100, 100), typeof(Image), typeof(Toggle)).GetComponent<Toggle>();
-            toggle.group = frames.GetComponent<ToggleGroup>();
-            toggle.onValueChanged.AddListener(_ => view.OnDecorationSelect(toggle.gameObject));
-            toggle.onValueChanged.AddListener(_ => close.gameObject.SetActive(true));
-        }
-        ui.SecondIcons = new[] { frames };
+        canvas.Find("Left_Anchor/SecondBar/CloseBtn").GetComponent<Button>().onClick.AddListener(ui.HideSecondBar);
+        ui.SecondIcons = new[] { Choices("Frames", canvas, "frame", 3, view.OnDecorationSelect) };
     }
 
     /// <summary>The hammer popup: four stones in one place, the first one the hammer's target.</summary>
@@ -176,35 +159,5 @@ public static partial class Scenes
         Parts(hammer.transform, 3);
         popup.hammer = hammer.transform.GetChild(0).gameObject.AddComponent<Armature>();
         return popup.gameObject;
-    }
-
-    /// <summary>A dragged UI tool that hovers over its targets.</summary>
-    static CollisionTriggerTool DragTool(string name, Transform parent, Vector2 position, Vector2 size, UnityAction<CollisionTriggerTool> onHover, params Collider2D[] targets)
-    {
-        var tool = UI(name, parent, position, size, typeof(Image), typeof(UGUIDrag), typeof(CollisionTriggerTool)).GetComponent<CollisionTriggerTool>();
-        tool.targetColliders.AddRange(targets);
-        tool.onHover.AddListener(onHover);
-        return tool;
-    }
-
-    /// <summary>Placeholder children that scripts reach by index; returns the last.</summary>
-    static GameObject Parts(Transform parent, int count)
-    {
-        GameObject last = null;
-        for (int i = 0; i < count; i++)
-        {
-            last = Node(parent.name + "Part" + i, parent, Vector3.zero);
-        }
-        return last;
-    }
-
-    /// <summary>A progress bar, hidden until a tool shows it.</summary>
-    static ProgressIndicator Progress(Transform parent, Vector2 position, Vector2 size)
-    {
-        var progress = UI("Progress", parent, position, size, typeof(ProgressIndicator)).GetComponent<ProgressIndicator>();
-        progress.fill = UI("Fill", progress.transform, Vector2.zero, size, typeof(Image));
-        progress.label = UI("Label", progress.transform, Vector2.zero, size, typeof(Text)).GetComponent<Text>();
-        progress.gameObject.SetActive(false);
-        return progress;
     }
 }

@@ -47,14 +47,12 @@ public static partial class Scenes
         return panel;
     }
 
-    /// <summary>A story under the view with its speaker lv5 (hidden until its first line) and the bottom text.</summary>
-    static T Story<T>(string name, Transform parent, StoryBottomText bottomText, out Armature lv5) where T : LevelStoryBase
+    /// <summary>A story's speaker lv5, at scale zero until its first line.</summary>
+    static Armature Speaker(LevelStoryBase story)
     {
-        var story = Node(name, parent, Vector3.zero).AddComponent<T>();
-        lv5 = Node("lv5", story.transform, Vector3.zero).AddComponent<Armature>();
+        var lv5 = Bones("lv5", story.transform, Vector3.zero);
         lv5.transform.localScale = Vector3.zero;
-        story.bottomText = bottomText;
-        return story;
+        return lv5;
     }
 
     static void BuildLevel5()
@@ -62,13 +60,10 @@ public static partial class Scenes
         var (page, ui, view) = LevelPage<Level5.LevelPageManager, Level5.GameUIController, Level5.GameViewController>(false);
         var canvas = ui.transform;
 
-        var bottom = UI("BottomText", canvas, new Vector2(0, -400), new Vector2(800, 150), typeof(Image), typeof(StoryBottomText)).GetComponent<StoryBottomText>();
-        bottom.text = UI("Line", bottom.transform, Vector2.zero, new Vector2(760, 120), typeof(Text)).GetComponent<Text>();
-        bottom.gameObject.SetActive(false);
-        view.startStory = Story<Level5.LevelStartStory>("StartStory", view.transform, bottom, out var startLv5);
-        view.startStory.lv5 = startLv5;
-        view.finishStory = Story<Level5.LevelFinishStory>("FinishStory", view.transform, bottom, out var finishLv5);
-        view.finishStory.lv5 = finishLv5;
+        view.startStory = Story<Level5.LevelStartStory>("StartStory", view, canvas);
+        view.startStory.lv5 = Speaker(view.startStory);
+        view.finishStory = Story<Level5.LevelFinishStory>("FinishStory", view, canvas);
+        view.finishStory.lv5 = Speaker(view.finishStory);
         view.finishStory.paopao = Sprite("Paopao", view.finishStory.transform, new Vector3(0, -1)).gameObject;
         view.finishStory.paopao.SetActive(false);
         view.finishStory.enabled = false;
@@ -99,10 +94,7 @@ public static partial class Scenes
         view.gaming.localScale = Vector3.zero;
         view.gaming.gameObject.SetActive(false);
 
-        view.progress = UI("Progress", canvas, new Vector2(0, -470), new Vector2(300, 30), typeof(ProgressIndicator)).GetComponent<ProgressIndicator>();
-        view.progress.fill = UI("Fill", view.progress.transform, Vector2.zero, new Vector2(300, 30), typeof(Image));
-        view.progress.label = UI("Label", view.progress.transform, Vector2.zero, new Vector2(300, 30), typeof(Text)).GetComponent<Text>();
-        view.progress.gameObject.SetActive(false);
+        view.progress = Progress(canvas, new Vector2(0, -470), new Vector2(300, 30));
         view.mask = UI("FadeMask", canvas, Vector2.zero, new Vector2(1000, 1000), typeof(Image)).GetComponent<Image>();
         view.mask.color = new Color(0, 0, 0, 0);
         view.mask.gameObject.SetActive(false);

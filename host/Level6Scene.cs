@@ -28,16 +28,10 @@ public static partial class Scenes
 
         var canvas = Canvas();
         var ui = canvas.gameObject.AddComponent<FinishUIController>();
-        var top = UI("Top_Anchor", canvas, new Vector2(0, 500), Vector2.zero);
-        ui.btnHome = UI("HomeBtn", top, new Vector2(-250, 60), new Vector2(100, 100), typeof(Image));
-        ui.btnStore = UI("StoreBtn", top, new Vector2(0, 60), new Vector2(100, 100), typeof(Image));
-        ui.btnMoregame = UI("MoreBtnInGame", top, new Vector2(250, 60), new Vector2(100, 100), typeof(Image));
+        (ui.btnHome, ui.btnStore, ui.btnMoregame) = TopButtons(canvas);
         page.uiController = ui;
 
-        var bottom = UI("BottomText", canvas, new Vector2(0, -400), new Vector2(800, 150), typeof(Image), typeof(StoryBottomText));
-        story.bottomText = bottom.GetComponent<StoryBottomText>();
-        story.bottomText.text = UI("Line", bottom, Vector2.zero, Vector2.zero, typeof(Text)).GetComponent<Text>();
-        bottom.gameObject.SetActive(false);
+        story.bottomText = BottomText(canvas);
         Button("SkipBtn", canvas, new Vector2(400, -400), story.SkipAll);
 
         // The teaser: its background with the display that slides one 768-unit page a line and

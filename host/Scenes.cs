@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using Bone2D;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -164,10 +166,7 @@ public static partial class Scenes
         var view = Node("GameView", null, Vector3.zero).AddComponent<TView>();
         var canvas = Canvas();
         var ui = canvas.gameObject.AddComponent<TUI>();
-        var top = UI("Top_Anchor", canvas, new Vector2(0, 500), Vector2.zero);
-        UI("HomeBtn", top, new Vector2(-250, 60), new Vector2(100, 100), typeof(Image));
-        UI("StoreBtn", top, new Vector2(0, 60), new Vector2(100, 100), typeof(Image));
-        UI("MoreBtnInGame", top, new Vector2(250, 60), new Vector2(100, 100), typeof(Image));
+        TopButtons(canvas);
         if (withBars)
         {
             var left = UI("Left_Anchor", canvas, new Vector2(-450, 0), Vector2.zero);
@@ -177,9 +176,7 @@ public static partial class Scenes
             UI("Content", viewport, Vector2.zero, new Vector2(150, 700));
             UI("CloseBtn", second, new Vector2(0, -380), new Vector2(120, 60), typeof(Image), typeof(Button)).gameObject.SetActive(false);
         }
-        var bottom = UI("BottomText", canvas, new Vector2(0, -400), new Vector2(800, 150), typeof(Image), typeof(StoryBottomText));
-        bottom.GetComponent<StoryBottomText>().text = UI("Line", bottom, Vector2.zero, Vector2.zero, typeof(Text)).GetComponent<Text>();
-        bottom.gameObject.SetActive(false);
+        BottomText(canvas);
         var handTip = UI("HandUITip", canvas, Vector2.zero, Vector2.zero);
         UI("Hand", handTip, Vector2.zero, new Vector2(80, 80), typeof(Image)).GetComponent<Image>().raycastTarget = false;
         handTip.gameObject.SetActive(false);
@@ -187,5 +184,111 @@ public static partial class Scenes
         UI("Hand", handClickTip, Vector2.zero, new Vector2(80, 80), typeof(Image)).GetComponent<Image>().raycastTarget = false;
         handClickTip.gameObject.SetActive(false);
         return (page, ui, view);
+    }
+
+    /// <summary>A game page's top buttons, hidden above the screen until its UI drops them in.</summary>
+    public static (RectTransform home, RectTransform store, RectTransform more) TopButtons(Transform canvas)
+    {
+        var top = UI("Top_Anchor", canvas, new Vector2(0, 500), Vector2.zero);
+        return (UI("HomeBtn", top, new Vector2(-250, 60), new Vector2(100, 100), typeof(Image)),
+            UI("StoreBtn", top, new Vector2(0, 60), new Vector2(100, 100), typeof(Image)),
+            UI("MoreBtnInGame", top, new Vector2(250, 60), new Vector2(100, 100), typeof(Image)));
+    }
+
+    /// <summary>The stories' bottom text with its line, hidden until a story shows it.</summary>
+    public static StoryBottomText BottomText(Transform canvas)
+    {
+        var bottom = Hide(UI("BottomText", canvas, new Vector2(0, -400), new Vector2(800, 150), typeof(Image), typeof(StoryBottomText))).GetComponent<StoryBottomText>();
+        bottom.text = UI("Line", bottom.transform, Vector2.zero, new Vector2(760, 120), typeof(Text)).GetComponent<Text>();
+        return bottom;
+    }
+
+    /// <summary>A story under the game view that tells its lines on the canvas's bottom text.</summary>
+    public static T Story<T>(string name, Component view, Transform canvas) where T : LevelStoryBase
+    {
+        var story = Node(name, view.transform, Vector3.zero).AddComponent<T>();
+        story.bottomText = canvas.Find("BottomText").GetComponent<StoryBottomText>();
+        return story;
+    }
+
+    /// <summary>Sets an object inactive and hands it back.</summary>
+    public static T Hide<T>(T part) where T : Component
+    {
+        part.gameObject.SetActive(false);
+        return part;
+    }
+
+    public static Armature Bones(string name, Transform parent, Vector3 position) =>
+        Node(name, parent, position, typeof(Armature)).GetComponent<Armature>();
+
+    public static ParticleSystem Particles(string name, Transform parent, Vector3 position) =>
+        Node(name, parent, position, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+
+    public static Collider2D HitBox(string name, Transform parent, Vector3 position) =>
+        Node(name, parent, position, typeof(BoxCollider2D)).GetComponent<Collider2D>();
+
+    /// <summary>A UI tool dragged onto its target colliders; hovering one calls onHover.</summary>
+    public static CollisionTriggerTool DragTool(string name, Transform parent, Vector2 position, Vector2 size, UnityAction<CollisionTriggerTool> onHover, params Collider2D[] targets)
+    {
+        var tool = UI(name, parent, position, size, typeof(Image), typeof(UGUIDrag), typeof(CollisionTriggerTool)).GetComponent<CollisionTriggerTool>();
+        tool.GetComponent<Image>().sprite = new Sprite(name);
+        tool.targetColliders.AddRange(targets);
+        tool.onHover.AddListener(onHover);
+        return tool;
+    }
+
+    /// <summary>Placeholder children that scripts reach by index; returns the last.</summary>
+    public static GameObject Parts(Transform parent, int count)
+    {
+        GameObject last = null;
+        for (int i = 0; i < count; i++)
+        {
+            last = Node(parent.name + "Part" + i, parent, Vector3.zero);
+        }
+        return last;
+    }
+
+    /// <summary>The first bar's tools with their done checks; used in order, only the first takes touches at the start.</summary>
+    public static UIToolCompleteCheck[] ToolsInOrder(params Component[] tools)
+    {
+        var checks = tools.Select(t => t.gameObject.AddComponent<UIToolCompleteCheck>()).ToArray();
+        foreach (var later in checks.Skip(1))
+        {
+            later.SetTouchEnable(false);
+        }
+        return checks;
+    }
+
+    /// <summary>A progress bar with its fill and label, hidden until a tool shows it.</summary>
+    public static ProgressIndicator Progress(Transform parent, Vector2 position, Vector2 size)
+    {
+        var progress = Hide(UI("Progress", parent, position, size, typeof(ProgressIndicator))).GetComponent<ProgressIndicator>();
+        progress.fill = UI("Fill", progress.transform, Vector2.zero, size, typeof(Image));
+        progress.label = UI("Label", progress.transform, Vector2.zero, size, typeof(Text)).GetComponent<Text>();
+        return progress;
+    }
+
+    /// <summary>
+    /// A second-bar group of toggles prefix1, prefix2, …: choosing one calls onSelect with it and
+    /// shows the second bar's close button, which confirms.
+    /// </summary>
+    public static RectTransform Choices(string name, Transform canvas, string prefix, int count, UnityAction<GameObject> onSelect)
+    {
+        var close = canvas.Find("Left_Anchor/SecondBar/CloseBtn").gameObject;
+        var bar = UI(name, canvas, Vector2.zero, new Vector2(150, 150 * count), typeof(ToggleGroup));
+        for (int i = 1; i <= count; i++)
+        {
+            var toggle = UI(prefix + i, bar, new Vector2(0, 75 * (count + 1) - 150 * i), new Vector2(100, 100), typeof(Image), typeof(Toggle)).GetComponent<Toggle>();
+            toggle.group = bar.GetComponent<ToggleGroup>();
+            toggle.onValueChanged.AddListener(on =>
+            {
+                if (on)
+                {
+                    onSelect(toggle.gameObject);
+                    close.SetActive(true);
+                }
+            });
+        }
+        return bar;
     }
 }

@@ -71,6 +71,8 @@ public static partial class Scenes
         view.clamp1Slot = ToolSlot("Clamp1Slot", tweezers.transform);
         view.clamp2Slot = ToolSlot("Clamp2Slot", tweezers.transform);
         view.clampFrame = Frames("style", tweezers.transform, "clamp", 3);
+        DragEvents(ointment, view.OnOintmentStart);
+        DragEvents(tweezers, view.OnClapStart);
 
         // The choices: a toggle picks (its name ends in its number) and shows the close button,
         // which confirms.

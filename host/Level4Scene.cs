@@ -5,7 +5,6 @@ using Bone2D;
 using Level4;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -128,13 +127,7 @@ public static partial class Scenes
 
         var scissors = DragTool("ScissorsTool", bar, new Vector2(0, 300), new Vector2(100, 100), view.OnScissorsHover, cuts.ToArray());
         Parts(scissors.transform, 5).AddComponent<AudioSource>();
-        var turn = scissors.gameObject.AddComponent<EventTrigger>();
-        foreach (var (id, call) in new (EventTriggerType, UnityAction)[] { (EventTriggerType.BeginDrag, view.StartDragScissors), (EventTriggerType.EndDrag, view.EndDragScissors) })
-        {
-            var entry = new EventTrigger.Entry { eventID = id };
-            entry.callback.AddListener(_ => call());
-            turn.triggers.Add(entry);
-        }
+        DragEvents(scissors, view.StartDragScissors, view.EndDragScissors);
         // A private serialized field: set as the scene file would.
         typeof(GameViewController).GetField("scissorsLookGo", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(view, view.line);
         view.scissorsTool = scissors.transform;

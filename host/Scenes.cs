@@ -3,6 +3,7 @@ using System.Linq;
 using Bone2D;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -290,5 +291,20 @@ public static partial class Scenes
             });
         }
         return bar;
+    }
+
+    /// <summary>Calls onBegin (and onEnd) when a drag of the tool begins (ends), as a scene's event trigger does.</summary>
+    public static void DragEvents(Component tool, UnityAction onBegin, UnityAction onEnd = null)
+    {
+        var trigger = tool.gameObject.AddComponent<EventTrigger>();
+        foreach (var (id, call) in new[] { (EventTriggerType.BeginDrag, onBegin), (EventTriggerType.EndDrag, onEnd) })
+        {
+            if (call != null)
+            {
+                var entry = new EventTrigger.Entry { eventID = id };
+                entry.callback.AddListener(_ => call());
+                trigger.triggers.Add(entry);
+            }
+        }
     }
 }

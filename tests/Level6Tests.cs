@@ -52,11 +52,12 @@ public class Level6Tests
         Assert.Equal(2, UnlockManager.instance.GetLvCompleteCount());
     }
 
-    /// <summary>A level page (level 5's, locked for this player) at its end; returns the present shown, if any.</summary>
+    /// <summary>Level 1's page at its end; returns the present shown, if any.</summary>
     static string CompleteALevel(Play play)
     {
-        Engine.Build(() => Scenes.LevelPage<Level5.LevelPageManager, Level5.GameUIController, Level5.GameViewController>(false));
-        Level5.LevelPageManager.Instance.SetLevelComplete();
+        Loading.Create("Level1", 0);
+        play.Run("wait 1");
+        Level1.LevelPageManager.Instance.SetLevelComplete();
         play.Run("wait 3");
         var popup = Play.Find("PresentPopup(Clone)");
         return popup == null ? null : popup.GetComponent<PresentPopupController>().presents.Single(p => p.activeSelf).name;

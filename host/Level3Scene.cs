@@ -111,6 +111,9 @@ public static partial class Scenes
         tomato.gameObject.SetActive(false);
         popup.cuke = cuke.transform;
         popup.tomato = tomato.transform;
+        // The pieces are dragged to the bowl only once they are cut.
+        cuke.GetComponent<UGUIDrag>().enabled = false;
+        tomato.GetComponent<UGUIDrag>().enabled = false;
         var cukeCut = HitArea("cuke_cut", cuke.transform, Vector3.zero, new Vector2(200, 80), typeof(Armature));
         var tomatoCut = HitArea("tomato_cut", tomato.transform, Vector3.zero, new Vector2(120, 120), typeof(Armature));
         popup.toolKnife = DragTool("Knife", panel, new Vector2(968, 150), new Vector2(80, 200), popup.OnToolHover, cukeCut, tomatoCut).transform;

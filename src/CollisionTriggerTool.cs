@@ -54,10 +54,14 @@ public class CollisionTriggerTool : BaseTool
         }
     }
 
+    /// <summary>A locked tool cannot be dragged and unlocking frees it; an unlocked one keeps the drag its scene gave it.</summary>
     protected override void SetLocked(bool locked)
     {
+        if (locked || isLocked)
+        {
+            GetComponent<UGUIDrag>().enabled = !locked;
+        }
         base.SetLocked(locked);
-        GetComponent<UGUIDrag>().enabled = !locked;
     }
 
     public void SetDragEnable(bool enable)

@@ -7,7 +7,6 @@ using Xunit;
 public class Level1Tests
 {
     static Level1.GameViewController View => Level1.LevelPageManager.Instance.gameViewController;
-    static float Alpha(string name) => Play.Find(name).GetComponent<SpriteRenderer>().color.a;
     static string Line => Play.Find("Line").GetComponent<Text>().text;
 
     /// <summary>Level 1 opened from the map: the typed tip, then the opening story tapped through.</summary>
@@ -26,29 +25,18 @@ public class Level1Tests
         return play;
     }
 
-    /// <summary>Presses a tool, holds it over each target in turn and lets it go.</summary>
-    static void Drag(Play play, string tool, float hold, params string[] targets)
-    {
-        play.Run("down " + tool);
-        foreach (var target in targets)
-        {
-            play.Run("move " + target, "wait " + hold);
-        }
-        play.Run("up");
-    }
-
     [Fact]
     public void Level1PlaysThroughFromTheMapAndUnlocksTheNextMapLevel()
     {
         using var play = OpenLevel1();
         var home = Play.Find("SprinkTool").transform.position;
-        Drag(play, "SprinkTool", 0, "0,0");
+        play.Drag("SprinkTool", 0, "0,0");
         play.Run("wait 1");
         Assert.Equal(home, Play.Find("SprinkTool").transform.position);
-        Assert.Equal(1, Alpha("Dirt1"));
+        Assert.Equal(1, Play.Alpha("Dirt1"));
         Assert.Null(Play.Find("Progress"));
-        Drag(play, "SprinkTool", 2, "DirtTarget1", "DirtTarget2", "DirtTarget3", "DirtTarget4");
-        Assert.All(new[] { 1, 2, 3, 4 }, i => Assert.True(Alpha("Dirt" + i) <= 0));
+        play.Drag("SprinkTool", 2, "DirtTarget1", "DirtTarget2", "DirtTarget3", "DirtTarget4");
+        Assert.All(new[] { 1, 2, 3, 4 }, i => Assert.True(Play.Alpha("Dirt" + i) <= 0));
         Assert.Equal(1, Play.Find("Progress").GetComponent<ProgressIndicator>().value);
         play.Run("wait 2.5");
         Assert.Equal(home, Play.Find("SprinkTool").transform.position);
@@ -57,7 +45,7 @@ public class Level1Tests
         play.Run("tap HerbTool", "wait 1.5");
         for (int i = 1; i <= 3; i++)
         {
-            Drag(play, "HerbLeaf" + i, 0, "Board");
+            play.Drag("HerbLeaf" + i, 0, "Board");
             play.Run("wait 1.5", "tap KnifeBtn", "wait 2.5");
             Assert.NotNull(Play.Find("BowlHerb" + i));
         }
@@ -66,26 +54,26 @@ public class Level1Tests
         Assert.Equal(Play.Find("HerbDonePos").transform.position, Play.Find("Bowl").transform.position);
         Assert.True(View.tools[1].Complete);
 
-        Drag(play, "StickTool", 7, "GrindTarget");
+        play.Drag("StickTool", 7, "GrindTarget");
         Assert.True(Play.Find("Grind").GetComponent<Slot>().color.a >= 1);
         play.Run("wait 4", "tap BowlBtn", "wait 7.5");
         Assert.True(View.tools[2].Complete);
 
         for (int i = 1; i <= 4; i++)
         {
-            Drag(play, "Wood" + i, 0, "LogTarget" + i);
+            play.Drag("Wood" + i, 0, "LogTarget" + i);
             play.Run("wait 3.5");
         }
         play.Run("wait 2.5");
         Assert.NotNull(Play.Find("Fire"));
         Assert.True(View.tools[3].Complete);
 
-        Drag(play, "WaterTool", 0, "PotTarget");
+        play.Drag("WaterTool", 0, "PotTarget");
         play.Run("wait 3", "tap Water2", "wait 0.5", "tap CloseBtn", "wait 6");
         Assert.Equal(1, View.waterSlot.displayIndex);
-        Drag(play, "SpoonTool", 0, "SpoonTarget");
+        play.Drag("SpoonTool", 0, "SpoonTarget");
         play.Run("wait 10");
-        Drag(play, "MedicineTool", 0, "LegTarget");
+        play.Drag("MedicineTool", 0, "LegTarget");
         play.Run("wait 6", "down Leg", "wait 0.2", "move 0,-2", "wait 1", "up");
         Assert.Null(Play.Find("Leg"));
         Assert.Equal("anim2", Play.Find("Eric").GetComponent<Armature>().currentAnimation);

@@ -7,7 +7,6 @@ using Xunit;
 /// <summary>Level 2, played through the host (issue: the dolphin's tools and the cookie feeding).</summary>
 public class Level2Tests
 {
-    static float Alpha(string name) => Play.Find(name).GetComponent<SpriteRenderer>().color.a;
     static bool Done(string tool) => Play.Find(tool).GetComponent<UIToolCompleteCheck>().Complete;
     static float Fed => Play.Find("Progress").GetComponent<ProgressIndicator>().value;
 
@@ -19,25 +18,6 @@ public class Level2Tests
         play.Restart();
         play.Run("wait 2", "tap L2", "wait 7");
         return play;
-    }
-
-    static void Tell(Play play, int lines)
-    {
-        for (int i = 0; i < lines; i++)
-        {
-            play.Run("tap BottomText", "wait 0.3");
-        }
-    }
-
-    /// <summary>Drags the tool over each target in turn, holding it there, then lets go.</summary>
-    static void Drag(Play play, string tool, float hold, float after, params string[] targets)
-    {
-        play.Run("down " + tool);
-        foreach (var target in targets)
-        {
-            play.Run("move " + target, "wait " + hold.ToString(CultureInfo.InvariantCulture));
-        }
-        play.Run("up", "wait " + after.ToString(CultureInfo.InvariantCulture));
     }
 
     /// <summary>Picks a choice in the second bar once it is in and confirms it.</summary>
@@ -52,30 +32,38 @@ public class Level2Tests
     {
         using var play = OpenLevel2();
         Assert.Equal("Level 2 opening story, line 1.", Play.Find("Line").GetComponent<Text>().text);
-        Tell(play, 3);
+        play.Tell(3, 0.3f);
         play.Run("wait 4");
 
         // Net pieces drop by the lines cut: piece 1 on line 1, piece 4 on line 3, 2 and 3 on two.
-        Drag(play, "Scissors", 2, 1, "Line_1");
-        Assert.Equal(new[] { true, false, false, false }, Enumerable.Range(1, 4).Select(i => Alpha("Net" + i) < 1));
-        Drag(play, "Scissors", 2, 1, "Line_3");
-        Assert.Equal(new[] { true, false, false, true }, Enumerable.Range(1, 4).Select(i => Alpha("Net" + i) < 1));
-        Drag(play, "Scissors", 2, 3, "Line_2");
-        Assert.All(Enumerable.Range(1, 4), i => Assert.Equal(0, Alpha("Net" + i)));
+        play.Drag("Scissors", 2, "Line_1");
+        play.Run("wait 1");
+        Assert.Equal(new[] { true, false, false, false }, Enumerable.Range(1, 4).Select(i => Play.Alpha("Net" + i) < 1));
+        play.Drag("Scissors", 2, "Line_3");
+        play.Run("wait 1");
+        Assert.Equal(new[] { true, false, false, true }, Enumerable.Range(1, 4).Select(i => Play.Alpha("Net" + i) < 1));
+        play.Drag("Scissors", 2, "Line_2");
+        play.Run("wait 3");
+        Assert.All(Enumerable.Range(1, 4), i => Assert.Equal(0, Play.Alpha("Net" + i)));
         Assert.True(Done("Scissors"));
 
-        Drag(play, "Soap", 1, 1.5f, "Dirt1", "Dirt2");
-        Drag(play, "Brush", 1, 3, "Dirt1", "Dirt2");
-        Assert.Equal(0, Alpha("Dirt1") + Alpha("Dirt2"));
+        play.Drag("Soap", 1, "Dirt1", "Dirt2");
+        play.Run("wait 1.5");
+        play.Drag("Brush", 1, "Dirt1", "Dirt2");
+        play.Run("wait 3");
+        Assert.Equal(0, Play.Alpha("Dirt1") + Play.Alpha("Dirt2"));
         Assert.Equal(0, Play.Find("Foams").transform.childCount);
         Assert.True(Done("Soap"));
 
-        Drag(play, "Needle", 0.2f, 3, "Wound1");
-        Drag(play, "Needle", 0.2f, 3.5f, "Wound2");
+        play.Drag("Needle", 0.2f, "Wound1");
+        play.Run("wait 3");
+        play.Drag("Needle", 0.2f, "Wound2");
+        play.Run("wait 3.5");
         Assert.Equal(1, Play.Find("Wound2").transform.Find("Suture").GetComponent<SpriteRenderer>().color.a);
         foreach (var wound in new[] { "Wound1", "Wound2" })
         {
-            Drag(play, "Ointment", 0.2f, 3.5f, wound);
+            play.Drag("Ointment", 0.2f, wound);
+            play.Run("wait 3.5");
             Choose(play, "Style2");
             play.Run("wait 4");
             Assert.Null(Play.Find(wound));
@@ -83,11 +71,13 @@ public class Level2Tests
         Assert.Equal(2, Level2.LevelPageManager.Instance.gameViewController.ointmentFrame.displayIndex);
         Assert.True(Done("Needle"));
 
-        Drag(play, "Tweezers", 0.2f, 3, "Germ1");
+        play.Drag("Tweezers", 0.2f, "Germ1");
+        play.Run("wait 3");
         Choose(play, "Clamp3");
         play.Run("wait 4");
         Assert.Null(Play.Find("Germ1"));
-        Drag(play, "Tweezers", 0.2f, 0.5f, "Germ2");
+        play.Drag("Tweezers", 0.2f, "Germ2");
+        play.Run("wait 0.5");
         Assert.Null(Play.Find("ClampBar"));
         play.Run("wait 5");
         Assert.Null(Play.Find("Germ2"));
@@ -105,7 +95,7 @@ public class Level2Tests
         Assert.Null(Play.Find("CookiePanel"));
         play.Run("wait 6");
         Assert.Equal("Level 2 finish story, line 1.", Play.Find("Line").GetComponent<Text>().text);
-        Tell(play, 21);
+        play.Tell(21, 0.3f);
         play.Run("wait 3");
         Assert.Equal(3, UnlockManager.instance.GetUnlockMapLevel());
         play.TakeOutput();
@@ -117,7 +107,7 @@ public class Level2Tests
     public void ACookieTapIsIgnoredInFlightAndAMissDoesNotCount()
     {
         using var play = OpenLevel2();
-        Tell(play, 3);
+        play.Tell(3, 0.3f);
         play.Run("wait 4");
         Play.Find("Cookies").GetComponent<UIToolCompleteCheck>().SetTouchEnable(true);
         play.Run("tap Cookies", "wait 2");

@@ -16,17 +16,9 @@ public class Level3Tests
         File.WriteAllText(prefs, "MapLevel\t3\nCurrentLv\t3\n");
         var play = new Play(prefs);
         play.Run("wait 2", "tap L3", "wait 3");
-        Story(play, 6);
+        play.Tell(6, 0.5f);
         play.Run("wait 4");
         return play;
-    }
-
-    static void Story(Play play, int lines)
-    {
-        for (int i = 0; i < lines; i++)
-        {
-            play.Run("tap BottomText", "wait 0.5");
-        }
     }
 
     static bool Done(int tool) => LevelPageManager.Instance.gameViewController.tools[tool].Complete;
@@ -71,7 +63,7 @@ public class Level3Tests
 
         play.Run("wait 7");
         Assert.True(Done(4));
-        Story(play, 7);
+        play.Tell(7, 0.5f);
         play.Run("wait 3", "tap OkBtn", "wait 3");
         Assert.Contains("scene: MapPage", play.Output);
         Assert.Equal(4, PlayerPrefs.GetInt("MapLevel"));

@@ -7,8 +7,6 @@ using Xunit;
 /// <summary>Level 4, played through the host (issue 10), and the compass rule.</summary>
 public class Level4Tests
 {
-    static float Alpha(string name) => Play.Find(name).GetComponent<SpriteRenderer>().color.a;
-
     /// <summary>Presses on a tool, moves it over each place in turn, and lets go.</summary>
     static string[] Drag(string tool, params string[] places) =>
         places.Select(p => "move " + p).Prepend("down " + tool).Append("wait 0.2").Append("up").ToArray();
@@ -22,7 +20,7 @@ public class Level4Tests
         UnlockManager.instance.SaveCurrentlv();
         play.Restart();
         play.Run("wait 2", "tap L4", "wait 7");
-        for (int i = 0; i < 19; i++) play.Run("tap BottomText", "wait 0.3");
+        play.Tell(19, 0.3f);
         play.Run("wait 3");
         var view = LevelPageManager.Instance.gameViewController;
 
@@ -35,7 +33,7 @@ public class Level4Tests
         play.Run("wait 3", "down ScissorsTool", "move Cut1", "move Cut2");
         Assert.NotEqual(0, Play.Find("ScissorsTool").transform.rotation.eulerAngles.z, 1);
         play.Run("move Cut3", "move Cut4", "move Cut5", "move Cut6", "move Cut7", "move Cut8", "wait 0.2", "up", "wait 6");
-        Assert.All(Enumerable.Range(1, 4), i => Assert.Equal(0, Alpha("Paper" + i)));
+        Assert.All(Enumerable.Range(1, 4), i => Assert.Equal(0, Play.Alpha("Paper" + i)));
         Assert.NotNull(Play.Find("Degress"));
         Assert.True(view.tools[0].Complete);
 
@@ -47,7 +45,7 @@ public class Level4Tests
         // 3. Directions: each piece lights its place and shows the next.
         play.Run(Drag("DirectionN", "SpotN"));
         play.Run("wait 1");
-        Assert.Equal(1, Alpha("PlaceN"));
+        Assert.Equal(1, Play.Alpha("PlaceN"));
         Assert.NotNull(Play.Find("DirectionE"));
         foreach (var d in new[] { "E", "S", "W" }) play.Run(Drag("Direction" + d, "Spot" + d).Append("wait 1").ToArray());
         play.Run("wait 3");
@@ -57,8 +55,8 @@ public class Level4Tests
         play.Run("tap HammerTool", "wait 1", "down Hammer", "move Stone1", "wait 4");
         var popupProgress = Play.Find("HammerGamePopup(Clone)").GetComponentInChildren<ProgressIndicator>();
         Assert.True(popupProgress.value > 0.3f && popupProgress.value < 0.5f, "hammer progress " + popupProgress.value);
-        Assert.True(Alpha("Stone1") <= 0);
-        Assert.True(Alpha("Stone2") < 1);
+        Assert.True(Play.Alpha("Stone1") <= 0);
+        Assert.True(Play.Alpha("Stone2") < 1);
         play.Run("wait 7", "up", "wait 4");
         Assert.Null(Play.Find("HammerGamePopup(Clone)"));
         Assert.NotNull(Play.Find("Pointer"));

@@ -33,7 +33,7 @@ public class Level5Tests
         UnlockManager.instance.SetMapLevel(5);
         play.Restart();
         play.Run("wait 2", "tap L5", "wait 7");
-        for (int i = 0; i < 5; i++) play.Run("tap BottomText", "wait 0.3");
+        play.Tell(5, 0.3f);
         play.Run("wait 1");
         Assert.NotNull(Play.Find("FadeMask"));
         CountsDown(play);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -46,6 +47,28 @@ public sealed class Play : IDisposable
     }
 
     public static GameObject Find(string name) => GameObject.Find(name);
+
+    public static float Alpha(string name) => Find(name).GetComponent<SpriteRenderer>().color.a;
+
+    /// <summary>Taps the story's bottom text for that many lines.</summary>
+    public void Tell(int lines, float wait)
+    {
+        for (int i = 0; i < lines; i++)
+        {
+            Run("tap BottomText", "wait " + wait.ToString(CultureInfo.InvariantCulture));
+        }
+    }
+
+    /// <summary>Presses a tool, holds it over each target in turn and lets it go.</summary>
+    public void Drag(string tool, float hold, params string[] targets)
+    {
+        Run("down " + tool);
+        foreach (var target in targets)
+        {
+            Run("move " + target, "wait " + hold.ToString(CultureInfo.InvariantCulture));
+        }
+        Run("up");
+    }
 
     public void Dispose()
     {

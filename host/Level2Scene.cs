@@ -25,7 +25,7 @@ public static partial class Scenes
         var canvas = ui.transform;
         var gaming = view.gaming = Node("Gaming", view.transform, Vector3.zero).transform;
         gaming.gameObject.SetActive(false);
-        view.dolphin = Node("Dolphin", gaming, Vector3.zero).AddComponent<Armature>();
+        view.dolphin = Bones("Dolphin", gaming, Vector3.zero);
         view.netList = Enumerable.Range(1, 4).Select(i => Sprite("Net" + i, gaming, new Vector3(i - 2.5f, 2))).ToArray();
         // The view reads the digit after the fifth character of a line's name.
         var lines = Targets("Line_", gaming, new Vector3(-1.5f, 2.5f), new Vector3(0, 3), new Vector3(1.5f, 2.5f));
@@ -107,7 +107,7 @@ public static partial class Scenes
     /// <summary>Sprites named prefix1, prefix2, … each with a child collider that a tool works on.</summary>
     static Collider2D[] Targets(string prefix, Transform parent, params Vector3[] positions)
     {
-        return positions.Select((p, i) => Node("Spot", Sprite(prefix + (i + 1), parent, p).transform, Vector3.zero, typeof(BoxCollider2D)).GetComponent<Collider2D>()).ToArray();
+        return positions.Select((p, i) => HitBox("Spot", Sprite(prefix + (i + 1), parent, p).transform, Vector3.zero)).ToArray();
     }
 
     /// <summary>

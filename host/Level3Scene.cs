@@ -84,7 +84,7 @@ public static partial class Scenes
             }
             view.tools[i] = tool.gameObject.AddComponent<UIToolCompleteCheck>();
         }
-        var bottle = Node("BottleArm", view.tools[3].transform, Vector3.zero).AddComponent<Armature>().transform;
+        var bottle = Bones("BottleArm", view.tools[3].transform, Vector3.zero).transform;
         view.bottleSlot = Node("BottleSlot", bottle, Vector3.zero).AddComponent<Slot>();
         view.corkSlot = Node("CorkSlot", bottle, Vector3.zero).AddComponent<Slot>();
         view.juiceSlot = Node("JuiceSlot", bottle, Vector3.zero).AddComponent<Slot>();
@@ -175,7 +175,7 @@ public static partial class Scenes
     static RectTransform PourBottle(string name, Transform panel, UnityAction<CollisionTriggerTool> onHover, Collider2D pot)
     {
         var bottle = (RectTransform)DragTool(name, panel, new Vector2(600, 150), new Vector2(80, 200), onHover, pot).transform;
-        Node(name + "Top", bottle, new Vector3(0, 100)).AddComponent<Armature>();
+        Bones(name + "Top", bottle, new Vector3(0, 100));
         bottle.gameObject.SetActive(false);
         return bottle;
     }

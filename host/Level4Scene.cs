@@ -68,12 +68,12 @@ public static partial class Scenes
             var mark = Node("Mark" + (i + 1), slot, Vector3.zero, typeof(CircleCollider2D)).GetComponent<Collider2D>();
             mark.enabled = false;
             marks.Add(mark);
-            cuts.Add(Node("Cut" + (i + 1), slot, Vector3.zero, typeof(BoxCollider2D)).GetComponent<Collider2D>());
+            cuts.Add(HitBox("Cut" + (i + 1), slot, Vector3.zero));
             edges[i / 2].Add(cuts[i].gameObject);
         }
 
         // The compass: its handle turns the arm round the anchor, the head at the arm's end.
-        var place = Node("CompassPlace", view.gaming, centre, typeof(BoxCollider2D)).GetComponent<Collider2D>();
+        var place = HitBox("CompassPlace", view.gaming, centre);
         view.pointerPos = place.transform;
         view.compasses = Node("Compass", view.gaming, centre).transform;
         var handle = Node("Handle", view.compasses, Vector3.zero, typeof(BoxCollider2D), typeof(CompassesHandle)).GetComponent<CompassesHandle>();
@@ -96,11 +96,11 @@ public static partial class Scenes
         {
             var spot = Sprite("Place" + name, view.gaming, centre + Quaternion.Euler(0, 0, angle) * new Vector3(1.2f, 0));
             spot.color = new Color(1, 1, 1, 0.3f);
-            spots.Add(Node("Spot" + name, spot.transform, Vector3.zero, typeof(BoxCollider2D)).GetComponent<Collider2D>());
+            spots.Add(HitBox("Spot" + name, spot.transform, Vector3.zero));
         }
 
         // The stone from the hammer popup jumps into the pointer's parent; the magnet works there.
-        var magnetTarget = Node("MagnetTarget", view.gaming, new Vector3(4, -3), typeof(BoxCollider2D)).GetComponent<Collider2D>();
+        var magnetTarget = HitBox("MagnetTarget", view.gaming, new Vector3(4, -3));
         view.pointerParent = Node("PointerParent", view.gaming, new Vector3(4, -3)).transform;
         var pointer = Sprite("Pointer", view.pointerParent, Vector3.zero).gameObject;
         pointer.AddComponent<BoxCollider2D>().enabled = false;

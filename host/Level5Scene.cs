@@ -80,9 +80,9 @@ public static partial class Scenes
         (view.minX, view.maxX, view.moveSpeed, view.stageDurationY, view.enemyDurationY, view.passDistance) = (-2.2f, 2.2f, 2, 10, 4, 40);
         foreach (var y in new[] { 14, 22, 30 })
         {
-            var light = Node("Light", view.mover, new Vector3(0, y), typeof(ParticleSystem));
-            light.tag = "HP";
-            light.GetComponent<ParticleSystem>().Play();
+            var light = Particles("Light", view.mover, new Vector3(0, y));
+            light.gameObject.tag = "HP";
+            light.Play();
         }
         var player = Node("Player", view.gaming, new Vector3(0, -2), typeof(CircleCollider2D), typeof(Armature)).AddComponent<PlayerController>();
         player.GetComponent<CircleCollider2D>().radius = 0.35f;
@@ -109,7 +109,7 @@ public static partial class Scenes
         Button("ContinueBtn", ui.losePanel.Find("Content"), new Vector2(-1, -1), ui.OnContinueButtonClick);
         Button("RestartBtn", ui.losePanel.Find("Content"), new Vector2(1, -1), ui.OnRestartButtonClick);
         ui.victoryPanel = Panel("VictoryPanel");
-        Node("star", ui.victoryPanel.Find("Content"), Vector3.zero).AddComponent<Armature>();
+        Bones("star", ui.victoryPanel.Find("Content"), Vector3.zero);
         Button("VictoryBtn", ui.victoryPanel.Find("Content"), new Vector2(0, -1.5f), ui.OnVictoryButtonClick);
     }
 }

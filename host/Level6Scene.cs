@@ -1,4 +1,3 @@
-using Bone2D;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -22,7 +21,7 @@ public static partial class Scenes
         var page = Node("FinishPageManager", null, Vector3.zero).AddComponent<FinishPageManager>();
         var view = Node("GameView", null, Vector3.zero).AddComponent<FinishGameViewController>();
         var story = Node("Level6Story", view.transform, Vector3.zero).AddComponent<Level6Story>();
-        story.lv6_1 = Node("lv6_1", story.transform, Vector3.zero).AddComponent<Armature>();
+        story.lv6_1 = Bones("lv6_1", story.transform, Vector3.zero);
         view.story = story;
         page.gameViewController = view;
 

@@ -178,12 +178,11 @@ public static partial class Scenes
             UI("CloseBtn", second, new Vector2(0, -380), new Vector2(120, 60), typeof(Image), typeof(Button)).gameObject.SetActive(false);
         }
         BottomText(canvas);
-        var handTip = UI("HandUITip", canvas, Vector2.zero, Vector2.zero);
-        UI("Hand", handTip, Vector2.zero, new Vector2(80, 80), typeof(Image)).GetComponent<Image>().raycastTarget = false;
-        handTip.gameObject.SetActive(false);
-        var handClickTip = UI("HandClickTip", canvas, Vector2.zero, Vector2.zero);
-        UI("Hand", handClickTip, Vector2.zero, new Vector2(80, 80), typeof(Image)).GetComponent<Image>().raycastTarget = false;
-        handClickTip.gameObject.SetActive(false);
+        foreach (var hint in new[] { "HandUITip", "HandClickTip" })
+        {
+            var hand = Hide(UI(hint, canvas, Vector2.zero, Vector2.zero));
+            UI("Hand", hand, Vector2.zero, new Vector2(80, 80), typeof(Image)).GetComponent<Image>().raycastTarget = false;
+        }
         return (page, ui, view);
     }
 

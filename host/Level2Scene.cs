@@ -82,7 +82,7 @@ public static partial class Scenes
         view.progress = Progress(canvas, new Vector2(0, 420), new Vector2(400, 40));
 
         // The cookie game slides in from the right; a cookie that enters an OutArea strip has left it.
-        view.cookiesGame = Node("CookiesGame", view.transform, new Vector3(20, 0)).transform;
+        view.cookiesGame = Node("CookiesGame", gaming, new Vector3(20, 0)).transform;
         view.cookiePrefab = Sprite("Cookie", view.cookiesGame, new Vector3(0, -3.5f)).gameObject.AddComponent<CookieController>();
         view.cookiePrefab.gameObject.AddComponent<CircleCollider2D>();
         view.cookiePrefab.moveSpeed = 10;

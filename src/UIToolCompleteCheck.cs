@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// A tool's done mark: OnComplete (sent by the game view) marks it Complete and shows the mark;
-/// SetTouchEnable turns the tool's touch on or off.
+/// SetTouchEnable turns the tool's touch on or off; a button's stays so until it is set again.
 /// </summary>
 public class UIToolCompleteCheck : MonoBehaviour
 {
@@ -23,5 +23,10 @@ public class UIToolCompleteCheck : MonoBehaviour
     public void SetTouchEnable(bool enable)
     {
         GetComponent<Image>().raycastTarget = enable;
+        Button button = GetComponent<Button>();
+        if (button)
+        {
+            button.interactable = enable;
+        }
     }
 }

@@ -95,6 +95,7 @@ public class Level2Tests
         Assert.Null(Play.Find("CookiePanel"));
         play.Run("wait 6");
         Assert.Equal("Level 2 finish story, line 1.", Play.Find("Line").GetComponent<Text>().text);
+        Assert.Null(Play.Find("CookiesGame"));
         play.Tell(21, 0.3f);
         play.Run("wait 3");
         Assert.Equal(3, UnlockManager.instance.GetUnlockMapLevel());

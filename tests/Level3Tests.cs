@@ -52,17 +52,21 @@ public class Level3Tests
         Assert.Equal(90, Child("SoupPlace", "plate/PlateSoup").localScale.x, 2);
         Assert.True(Done(2));
 
-        play.Run("down Bottle", "move Cup", "up", "wait 3", "tap Juice2", "wait 0.5", "tap CloseBtn", "wait 8");
-        Assert.Equal(1, LevelPageManager.Instance.gameViewController.bottleSlot.displayIndex);
-        Assert.Equal(new Vector3(-3.65f, -1.25f), Play.Find("Bottle").transform.position);
-        Assert.True(Done(3));
-
+        // Once the candles are lit, the match tool takes no more taps.
         play.Run("tap Matches", "wait 2", "down Match", "move Matchbox", "wait 1", "up", "wait 4",
             "down LitMatch", "move CandleTip1", "move CandleTip2", "move CandleTip3", "up", "wait 2");
         Assert.All(new[] { "Flame1", "Flame2", "Flame3" }, flame => Assert.NotNull(Play.Find(flame)));
-
-        play.Run("wait 7");
+        play.Run("wait 4");
         Assert.True(Done(4));
+        play.Run("tap Matches", "wait 1");
+        Assert.Null(Play.Find("MatchPopup(Clone)"));
+
+        play.Run("down Bottle", "move Cup", "up", "wait 3", "tap Juice2", "wait 0.5", "tap CloseBtn", "wait 8");
+        Assert.Equal(1, LevelPageManager.Instance.gameViewController.bottleSlot.displayIndex);
+        Assert.Equal(new Vector3(0, -125), Play.Find("Bottle").transform.localPosition);
+        Assert.True(Done(3));
+
+        play.Run("wait 6");
         play.Tell(7, 0.5f);
         play.Run("wait 3", "tap OkBtn", "wait 3");
         Assert.Contains("scene: MapPage", play.Output);

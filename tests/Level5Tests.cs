@@ -68,9 +68,15 @@ public class Level5Tests
         play.Run("wait 0.5", "tap ContinueBtn", "wait 1.3");
         Assert.DoesNotContain(View.mover.Cast<Transform>(), t => t.tag == "Enemy" && Vector2.Distance(t.position, bubble.position) < 2);
 
-        // Up in the middle lane the lights keep it alive until it passes the distance.
+        // Up in the middle lane the lights keep it alive until it passes the distance; then it
+        // floats up to the victory, untouched by an enemy on its way.
         play.Run("down Player", "move 0,3.8", "up");
+        WaitUntil(play, () => bubble.position.y > 3.8f);
+        var onThePath = View.BuildObj(View.enemys[0].gameObject);
+        onThePath.SetParent(View.mover);
+        onThePath.position = new Vector3(0, 6.5f);
         WaitUntil(play, () => Play.Find("VictoryPanel") != null);
+        Assert.Null(Play.Find("LosePanel"));
         Assert.Contains("sound: Sounds/LV5/light", play.Output);
         Assert.DoesNotContain("LV5/broken", play.Output);
         Assert.Equal(8.3f, bubble.position.y, 3);

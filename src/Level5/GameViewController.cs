@@ -201,6 +201,7 @@ namespace Level5
                 {
                     LevelPageManager.Instance.uiController.ShowVictoryPanel();
                 });
+                return;
             }
             // The mover scrolls down, so the negated y is the distance covered this frame, added
             // to every counter.

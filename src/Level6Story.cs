@@ -118,11 +118,12 @@ public class Level6Story : LevelStoryBase
     }
 
 	GameObject btnNextSkip;
+	Coroutine textRoutine;
 	public void OnNext()
 	{
 		btnNextSkip = GameObject.Find("SkipNextBtn");
 
-		StartCoroutine(StartText());
+		textRoutine = StartCoroutine(StartText());
 
 		// Set up one frame later so the button found above is wired after StartText has begun.
 		StartCoroutine(DelayCall(0, () => 
@@ -138,8 +139,9 @@ public class Level6Story : LevelStoryBase
 				{
 					btnNextSkip.SetActive(false);
 
-					// Skipping the teaser calls the base finish directly; sounds stop a second
-					// later.
+					// Skipping the teaser stops its lines and calls the base finish directly;
+					// sounds stop a second later.
+					StopCoroutine(textRoutine);
 					base.OnStoryFinish();
 
 					StartCoroutine(DelayCall(1f, delegate {

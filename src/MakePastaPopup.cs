@@ -124,7 +124,7 @@ public class MakePastaPopup : BasePopUp {
             // The last step can push percent a little past 4, so the value passed can go slightly
             // above 1.
             progress.setProgress("Heat", percent * (1f / 4));
-            yield return new WaitForSeconds(Time.deltaTime);
+            yield return null;
         }
 
         progress.hideProgress();

@@ -213,9 +213,8 @@ public class MakeSaladPopupController : BasePopUp
             {
                 bowl.transform.DOScale(baseScale, 0.2f).OnComplete(() =>
                 {
-                    // The bowl moves to a fixed local spot for the dressing step. The hint below
-                    // reads the bowl's position when the dressing tool has arrived, about 0.5 s
-                    // in, and by then this move has not started.
+                    // The bowl moves to a fixed local spot for the dressing step; the hint below
+                    // points at that spot, since this move is still running when it starts.
                     bowl.transform.DOLocalMove(new Vector3(-74, 202), 0.5f);
                 });
             });
@@ -230,7 +229,7 @@ public class MakeSaladPopupController : BasePopUp
                         handTip.transform.DOKill();
                         handTip.transform.position = toolSalad.transform.position;
                         handTip.gameObject.SetActive(true);
-                        handTip.transform.DOMove(bowl.transform.position + new Vector3(0, 0.1f, 0), 1).SetLoops(4).OnComplete(() =>
+                        handTip.transform.DOMove(bowl.transform.parent.TransformPoint(new Vector3(-74, 202)) + new Vector3(0, 0.1f, 0), 1).SetLoops(4).OnComplete(() =>
                         {
                             handTip.gameObject.SetActive(false);
                         });

@@ -247,7 +247,7 @@ public class MapPageViewController : MonoBehaviour {
 		for(int i = 0; i < unlockedLv; i++)
 		{
 			var lv = roadLvs.GetChild(i);
-			lv.GetComponent<SpriteRenderer>().sprite = mapStatusUnlocked;
+			lv.GetComponent<SpriteRenderer>().sprite = i == m_CurrentLv - 1 ? mapStatusCurrent : mapStatusUnlocked;
 			lv.GetComponent<Collider2D>().enabled = true;
 		}
 	}

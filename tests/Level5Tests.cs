@@ -80,6 +80,8 @@ public class Level5Tests
         Assert.Contains("sound: Sounds/LV5/light", play.Output);
         Assert.DoesNotContain("LV5/broken", play.Output);
         Assert.Equal(8.3f, bubble.position.y, 3);
+        // The enemies passed after the Continue went back to the pool as new ones came.
+        Assert.DoesNotContain(View.mover.Cast<Transform>(), t => t.tag == "Enemy" && t.position.y < -20);
         Assert.Equal("anim1", Play.Find("star").GetComponent<Armature>().currentAnimation);
         play.Run("wait 1.5", "tap VictoryBtn");
 

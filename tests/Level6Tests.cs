@@ -42,10 +42,11 @@ public class Level6Tests
         Assert.Contains("ad: Interstitial\nscene: MapPage", output);
         Assert.Equal(1, UnlockManager.instance.GetLvCompleteCount());
 
-        // The teaser's skip button ends it at once: no ad, the sounds stop, the map loads.
-        play.Run("wait 2", "tap L6", "wait 3", "tap SkipBtn", "wait 0.5", "tap NextBtn", "wait 3");
+        // The teaser's skip button ends it at once: no further line, no ad, the sounds stop, the map loads.
+        play.Run("wait 2", "tap L6", "wait 3", "tap SkipBtn", "wait 0.5", "tap NextBtn", "wait 2.5");
         play.TakeOutput();
         play.Run("tap SkipNextBtn", "wait 1.2");
+        Assert.DoesNotContain("LV6/next", play.Output);
         Assert.DoesNotContain("ad: Interstitial", play.Output);
         Assert.Contains("scene: MapPage", play.TakeOutput());
         Assert.DoesNotContain(Play.Find("Managers").GetComponents<AudioSource>(), s => s.isPlaying);

@@ -494,12 +494,12 @@ namespace Level4
 
         public void OnMagnetHover(CollisionTriggerTool tool)
         {
+            // A full bar has already run the block below, so later hovers do nothing.
+            if (magnetProgress >= 1) return;
             // Each hover adds 0.005, so about 200 hover calls fill the bar to 1.
             magnetProgress += 0.005f;
             progress.setProgress("MagnetTool", magnetProgress);
 
-            // This block also runs again on any hover after 1, since magnetProgress is not reset
-            // or checked for a second pass.
             if (magnetProgress >= 1)
             {
                 BlockLayer.Show("BlockLayer2");

@@ -44,8 +44,7 @@ public class Level6Story : LevelStoryBase
     {
         base.ReadData();
 
-        DD[] ds = new DD[] { DD.LEFT, DD.LEFT, DD.LEFT, DD.RIGHT, DD.RIGHT };
-        _direction = ds.ToList();
+        _direction = new Direction[] { Direction.LEFT, Direction.LEFT, Direction.LEFT, Direction.RIGHT, Direction.RIGHT }.ToList();
     }
 
     private void StartAnimation() {

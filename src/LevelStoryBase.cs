@@ -12,7 +12,7 @@ using UnityEngine;
 public class LevelStoryBase : MonoBehaviour
 {
     /// <summary>The side the speaker of a line stands on.</summary>
-    public enum DD
+    public enum Direction
     {
         LEFT,
         RIGHT,
@@ -22,7 +22,7 @@ public class LevelStoryBase : MonoBehaviour
 
     public event Action OnStoryEnd;
 
-    protected List<DD> _direction = new List<DD>();
+    protected List<Direction> _direction = new List<Direction>();
 
     string[] lines = new string[0];
     int lineIndex = -1;
@@ -65,7 +65,7 @@ public class LevelStoryBase : MonoBehaviour
     IEnumerator ShowLine(int index, Armature armature, float delay, float tailDelay, bool talk, Action onShown)
     {
         yield return new WaitForSeconds(delay);
-        var direction = index < _direction.Count ? _direction[index] : DD.LEFT;
+        var direction = index < _direction.Count ? _direction[index] : Direction.LEFT;
         if (talk)
         {
             armature.PlayAnimationByIndex(0);

@@ -9,13 +9,13 @@ using UnityEngine.UI;
 public class StoryBottomText : MonoBehaviour, IPointerClickHandler
 {
     public Text text;
-    public LevelStoryBase.DD direction;
+    public LevelStoryBase.Direction direction;
 
     public event Action OnNextClick;
 
     float tappableAt;
 
-    public void ShowText(string line, LevelStoryBase.DD side, float tailDelay = 0)
+    public void ShowText(string line, LevelStoryBase.Direction side, float tailDelay = 0)
     {
         gameObject.SetActive(true);
         text.text = line;

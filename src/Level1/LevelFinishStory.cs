@@ -37,13 +37,10 @@ namespace Level1
             base.ReadData();
 
             // One facing per dialogue line, eleven entries matching cases 1 to 11.
-            DD[] array = new DD[]
-            {
-                DD.RIGHT, DD.RIGHT, DD.RIGHT, DD.LEFT, DD.LEFT, DD.RIGHT, DD.RIGHT, DD.RIGHT, DD.RIGHT, DD.RIGHT,
-                DD.RIGHT
-            };
-
-            _direction = array.ToList();
+            _direction = new Direction[] {
+                Direction.RIGHT, Direction.RIGHT, Direction.RIGHT, Direction.LEFT, Direction.LEFT, Direction.RIGHT, Direction.RIGHT, Direction.RIGHT, Direction.RIGHT, Direction.RIGHT,
+                Direction.RIGHT
+            }.ToList();
         }
 
         void StartAnimation()

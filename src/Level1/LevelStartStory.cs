@@ -32,10 +32,7 @@ namespace Level1
             base.ReadData();
 
             // One facing per dialogue line, four entries matching cases 1 to 4.
-            DD[] array = new DD[]
-                {DD.RIGHT, DD.RIGHT, DD.LEFT, DD.LEFT};
-
-            _direction = array.ToList();
+            _direction = new Direction[] {Direction.RIGHT, Direction.RIGHT, Direction.LEFT, Direction.LEFT}.ToList();
         }
 
         void StartAnimation()

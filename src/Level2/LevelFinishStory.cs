@@ -32,8 +32,7 @@ namespace Level2
             base.ReadData();
             // Holds one entry for each dialogue step of the story; the base class reads
             // _direction.
-            var list = new DD[] { DD.LEFT, DD.RIGHT,DD.RIGHT,DD.RIGHT,DD.LEFT,DD.LEFT,DD.LEFT,DD.LEFT,DD.RIGHT,DD.RIGHT,DD.RIGHT,DD.LEFT,DD.LEFT,DD.RIGHT,DD.RIGHT,DD.LEFT,DD.LEFT,DD.LEFT,DD.RIGHT,DD.LEFT,DD.RIGHT};
-            _direction = list.ToList();
+            _direction = new Direction[] { Direction.LEFT, Direction.RIGHT,Direction.RIGHT,Direction.RIGHT,Direction.LEFT,Direction.LEFT,Direction.LEFT,Direction.LEFT,Direction.RIGHT,Direction.RIGHT,Direction.RIGHT,Direction.LEFT,Direction.LEFT,Direction.RIGHT,Direction.RIGHT,Direction.LEFT,Direction.LEFT,Direction.LEFT,Direction.RIGHT,Direction.LEFT,Direction.RIGHT}.ToList();
         }
         void StartAnimation()
         {

@@ -26,8 +26,7 @@ namespace Level2
         {
             base.ReadData();
             // One facing entry per dialogue line; all three lines face right.
-            DD[] dds = { DD.RIGHT, DD.RIGHT, DD.RIGHT };
-            _direction = dds.ToList();
+            _direction = new Direction[] { Direction.RIGHT, Direction.RIGHT, Direction.RIGHT }.ToList();
         }
 
         private void StartAnimation()

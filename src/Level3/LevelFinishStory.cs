@@ -27,7 +27,7 @@ namespace Level3
         {
             base.ReadData();
             // Seven dialogue steps: the first four face left and the last three face right.
-            _direction = new[] {DD.LEFT, DD.LEFT, DD.LEFT, DD.LEFT, DD.RIGHT, DD.RIGHT, DD.RIGHT}.ToList();
+            _direction = new[] {Direction.LEFT, Direction.LEFT, Direction.LEFT, Direction.LEFT, Direction.RIGHT, Direction.RIGHT, Direction.RIGHT}.ToList();
         }
 
         private void StartAnimation()

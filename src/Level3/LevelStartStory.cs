@@ -28,7 +28,7 @@ namespace Level3
         {
             base.ReadData();
             // Six dialogue steps, each using the default direction value.
-            _direction = new DD[6].ToList();
+            _direction = new Direction[6].ToList();
         }
 
         private void StartAnimation()

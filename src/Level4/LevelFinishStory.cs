@@ -36,7 +36,7 @@ namespace Level4
             base.ReadData();
 
             // The story uses a single direction, to the right.
-            _direction = new LevelStoryBase.DD[] { LevelStoryBase.DD.RIGHT }.ToList();
+            _direction = new Direction[] { Direction.RIGHT }.ToList();
         }
 
 

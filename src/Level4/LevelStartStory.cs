@@ -24,13 +24,11 @@ namespace Level4
             base.ReadData();
             // One direction per dialogue step, read by the base class; the order must match the
             // story's dialogue steps.
-            DD[] ss =
-      {
-                DD.RIGHT,DD.LEFT,DD.RIGHT,DD.LEFT,DD.RIGHT,DD.LEFT,DD.LEFT,DD.RIGHT,
-                DD.RIGHT,DD.RIGHT,DD.LEFT,DD.RIGHT,DD.RIGHT,DD.LEFT,DD.LEFT,DD.RIGHT,DD.LEFT,DD.RIGHT,DD.LEFT
+            _direction = new Direction[] {
+                Direction.RIGHT,Direction.LEFT,Direction.RIGHT,Direction.LEFT,Direction.RIGHT,Direction.LEFT,Direction.LEFT,Direction.RIGHT,
+                Direction.RIGHT,Direction.RIGHT,Direction.LEFT,Direction.RIGHT,Direction.RIGHT,Direction.LEFT,Direction.LEFT,Direction.RIGHT,Direction.LEFT,Direction.RIGHT,Direction.LEFT
 
-            };
-            _direction = ss.ToList();
+            }.ToList();
         }
         void StartAnimation()
         {

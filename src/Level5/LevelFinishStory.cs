@@ -29,11 +29,9 @@ namespace Level5
         {
             base.ReadData();
             // Six directions, one for each of the six dialogue steps handled below.
-            DD[] ss =
-      {
-                DD.LEFT,DD.RIGHT,DD.LEFT,DD.RIGHT,DD.LEFT,DD.LEFT
-            };
-            _direction = ss.ToList();
+            _direction = new Direction[] {
+                Direction.LEFT,Direction.RIGHT,Direction.LEFT,Direction.RIGHT,Direction.LEFT,Direction.LEFT
+            }.ToList();
         }
         void StartAnimation()
         {

@@ -32,8 +32,7 @@ public class LevelStartStory : LevelStoryBase
         base.ReadData();
 
         // One facing direction per dialogue step; the five entries match the story steps.
-        DD[] ds = new DD[] { DD.RIGHT, DD.RIGHT, DD.RIGHT, DD.RIGHT, DD.RIGHT };
-        _direction = ds.ToList();
+        _direction = new Direction[] { Direction.RIGHT, Direction.RIGHT, Direction.RIGHT, Direction.RIGHT, Direction.RIGHT }.ToList();
     }
 
     private void StartAnimation() {

@@ -31,7 +31,7 @@ public class CompassesHandle : MonoBehaviour
 
     private void OnMouseDrag()
     {
-        Vector2 p = (Vector2)(Camera.main.ScreenToWorldPoint(Input.mousePosition) - compasses.anchor.transform.position);
+        Vector2 p = Camera.main.ScreenToWorldPoint(Input.mousePosition) - compasses.anchor.transform.position;
         // Points the anchor's negative right axis at the pointer, so the arm turns around the
         // anchor.
         compasses.anchor.transform.right = -p;

@@ -32,21 +32,21 @@ public class LegDrag : MonoBehaviour
         {
             offset = transform.position.y - Camera.main.ScreenToWorldPoint(Input.mousePosition).y;
         }
-        var offset2 = Camera.main.ScreenToWorldPoint(Input.mousePosition).y + offset - transform.position.y;
+        var deltaY = Camera.main.ScreenToWorldPoint(Input.mousePosition).y + offset - transform.position.y;
 
         // Positive values mean dragging upward, which is ignored.
-        if (offset2 > 0)
+        if (deltaY > 0)
         {
             return;
         }
 
         // The object moves at about 0.88 of the pointer's distance while the masks shift by the
         // full distance.
-        transform.position = new Vector3(transform.position.x, transform.position.y + offset2 * 0.8802817f,
+        transform.position = new Vector3(transform.position.x, transform.position.y + deltaY * 0.8802817f,
             transform.position.z);
-        weiba.maskSize = new Rect(weiba.maskSize.x, weiba.maskSize.y + offset2, weiba.maskSize.width,
+        weiba.maskSize = new Rect(weiba.maskSize.x, weiba.maskSize.y + deltaY, weiba.maskSize.width,
             weiba.maskSize.height);
-        leg.maskSize = new Rect(leg.maskSize.x, leg.maskSize.y + offset2, leg.maskSize.width, leg.maskSize.height);
+        leg.maskSize = new Rect(leg.maskSize.x, leg.maskSize.y + deltaY, leg.maskSize.width, leg.maskSize.height);
 
         // Compares localPosition against targetPosY. Everything is destroyed after onComplete, so
         // it fires once.

@@ -192,9 +192,9 @@ public class MakePastaPopup : BasePopUp {
                 LevelPageManager.Instance.gameViewController.PlaySmallParticle(plate.transform.position);
                 LevelPageManager.Instance.gameViewController.RefreshPastaDisplay(this);
                 BlockLayer.Remove();
-                // base.Close is called through op, which runs only after the plate tween and the
-                // display refresh are done.
-                op();
+                // base.Close is called through BaseClose, which runs only after the plate tween and
+                // the display refresh are done.
+                BaseClose();
             });
             
         }
@@ -203,7 +203,7 @@ public class MakePastaPopup : BasePopUp {
         }
     }
 
-    void op() {
+    void BaseClose() {
         base.Close();
     }
 }

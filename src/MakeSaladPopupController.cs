@@ -71,12 +71,10 @@ public class MakeSaladPopupController : BasePopUp
         cuke.gameObject.SetActive(true);
         // The cucumber slides in 768 units from its placed position before the knife does. Both
         // tweens are relative, so the scene layout has to start them off-screen by that distance.
-        TweenSettingsExtensions.SetEase((
-            cuke.DOLocalMoveX(-768, 0.5f).
-            SetRelative()), Ease.OutBack).OnComplete(() =>
+        cuke.DOLocalMoveX(-768, 0.5f).
+            SetRelative().SetEase(Ease.OutBack).OnComplete(() =>
             {
-                TweenSettingsExtensions.SetEase((
-                toolKnife.DOLocalMoveX(-768, 0.5f).SetRelative()), Ease.OutBack).OnComplete(() =>
+                toolKnife.DOLocalMoveX(-768, 0.5f).SetRelative().SetEase(Ease.OutBack).OnComplete(() =>
                 {
                     AudioManager.Instance.PlaySoundEffect("Vo/62");
                 });
@@ -145,10 +143,9 @@ public class MakeSaladPopupController : BasePopUp
     private IEnumerator PlayCutSound(int count)
     {
         yield return new WaitForSeconds(0.5f);
-        int countIndex = count;
-        while (countIndex > 0)
+        while (count > 0)
         {
-            countIndex--;
+            count--;
             AudioManager.Instance.PlaySoundEffect("Sounds/LV3/cut");
             yield return new UnityEngine.WaitForSeconds(0.5f);
         }
@@ -181,9 +178,8 @@ public class MakeSaladPopupController : BasePopUp
             HideBowl(() =>
             {
                 tomato.gameObject.SetActive(true);
-                TweenSettingsExtensions.SetEase((
-                    tomato.DOLocalMoveX(-768, 0.5f).
-                    SetRelative()), Ease.OutBack);
+                tomato.DOLocalMoveX(-768, 0.5f).
+                    SetRelative().SetEase(Ease.OutBack);
                 var knife = toolKnife.GetComponent<CollisionTriggerTool>();
                 knife.gameObject.SetActive(true);
                 knife.enabled = true;
@@ -220,9 +216,8 @@ public class MakeSaladPopupController : BasePopUp
             });
 
             toolSalad.gameObject.SetActive(true);
-            TweenSettingsExtensions.SetEase((
-                    toolSalad.DOLocalMoveX(-768, 0.5f).
-                    SetRelative()), Ease.OutBack).OnComplete(() =>
+            toolSalad.DOLocalMoveX(-768, 0.5f).
+                    SetRelative().SetEase(Ease.OutBack).OnComplete(() =>
                     {
                         // Kills any hint tween still looping from the tomato step, so the two
                         // tweens do not fight over the hand's position.
@@ -258,20 +253,20 @@ public class MakeSaladPopupController : BasePopUp
             var sequence = DOTween.Sequence();
             // The four relative strokes add up to (1.76, -1.7). This shake does not return the
             // tool to where it began, but the tool is hidden afterwards.
-            sequence.Append(TweenSettingsExtensions.SetEase((tool.transform.DOMove(
-                new Vector3(-0.24f, -0.9f, 0), 0.4f).SetRelative()), Ease.InOutSine));
-            sequence.Append((TweenSettingsExtensions.SetEase(tool.transform.DOMove(
-                new Vector3(1.5f, 0.5f, 0), 0.4f).SetRelative(), Ease.InOutSine)));
-            sequence.Append((TweenSettingsExtensions.SetEase(tool.transform.DOMove(
-                new Vector3(-0.9f, -1f, 0), 0.4f).SetRelative(), Ease.InOutSine)));
-            sequence.Append((TweenSettingsExtensions.SetEase(tool.transform.DOMove(
-                new Vector3(1.4f, -0.3f, 0), 0.4f).SetRelative(), Ease.InOutSine)));
+            sequence.Append(tool.transform.DOMove(
+                new Vector3(-0.24f, -0.9f, 0), 0.4f).SetRelative().SetEase(Ease.InOutSine));
+            sequence.Append(tool.transform.DOMove(
+                new Vector3(1.5f, 0.5f, 0), 0.4f).SetRelative().SetEase(Ease.InOutSine));
+            sequence.Append(tool.transform.DOMove(
+                new Vector3(-0.9f, -1f, 0), 0.4f).SetRelative().SetEase(Ease.InOutSine));
+            sequence.Append(tool.transform.DOMove(
+                new Vector3(1.4f, -0.3f, 0), 0.4f).SetRelative().SetEase(Ease.InOutSine));
             sequence.OnComplete(() =>
             {
                 tool.gameObject.SetActive(false);
                 toolSpoon.gameObject.SetActive(true);
                 BlockLayer.Remove();
-                TweenSettingsExtensions.SetEase(toolSpoon.transform.DOLocalMoveX(-768, 0.5f), Ease.OutBack).SetRelative().SetDelay(0.2f).OnComplete(() =>
+                toolSpoon.transform.DOLocalMoveX(-768, 0.5f).SetEase(Ease.OutBack).SetRelative().SetDelay(0.2f).OnComplete(() =>
                 {
                     handTip.transform.position = toolSpoon.transform.position;
                     handTip.gameObject.SetActive(true);
@@ -302,14 +297,14 @@ public class MakeSaladPopupController : BasePopUp
             AudioManager.Instance.PlayMusic("Sounds/LV3/stir_sauce");
             // The sideways stir loops forever. It is only stopped by the DOKill once the vertical
             // tween finishes.
-            TweenSettingsExtensions.SetEase(tool.transform.DOMoveX(1, 0.4f).SetRelative(), Ease.InOutSine).SetLoops(-1, LoopType.Yoyo);
-            TweenSettingsExtensions.SetEase(tool.transform.DOMoveY(-1, 2f).SetRelative(), Ease.InOutSine).SetLoops(2, LoopType.Yoyo).OnComplete(() =>
+            tool.transform.DOMoveX(1, 0.4f).SetRelative().SetEase(Ease.InOutSine).SetLoops(-1, LoopType.Yoyo);
+            tool.transform.DOMoveY(-1, 2f).SetRelative().SetEase(Ease.InOutSine).SetLoops(2, LoopType.Yoyo).OnComplete(() =>
             {
                 AudioManager.Instance.StopMusicByPath("Sounds/LV3/stir_sauce");
                 // Kills the endless X loop before the exit tween. Without this the exit move would
                 // run against the yoyo.
                 tool.transform.DOKill();
-                TweenSettingsExtensions.SetEase(tool.transform.DOMoveX(7.68f, 0.5f), Ease.InBack).SetRelative()
+                tool.transform.DOMoveX(7.68f, 0.5f).SetEase(Ease.InBack).SetRelative()
                 .OnComplete(() =>
                 {
                     tool.gameObject.SetActive(false);
@@ -334,9 +329,8 @@ public class MakeSaladPopupController : BasePopUp
     private void ShowBowl(System.Action callBack)
     {
         bowl.gameObject.SetActive(true);
-        TweenSettingsExtensions.SetEase((
-            bowl.DOLocalMoveX(768, 0.5f).
-            SetRelative()), Ease.OutBack).OnComplete(() =>
+        bowl.DOLocalMoveX(768, 0.5f).
+            SetRelative().SetEase(Ease.OutBack).OnComplete(() =>
             {
                 if (callBack != null) callBack();
             });
@@ -347,9 +341,8 @@ public class MakeSaladPopupController : BasePopUp
     /// </summary>
     private void HideBowl(System.Action callBack)
     {
-        TweenSettingsExtensions.SetEase((
-            bowl.DOLocalMoveX(-768, 0.5f).
-            SetRelative()), Ease.InBack).
+        bowl.DOLocalMoveX(-768, 0.5f).
+            SetRelative().SetEase(Ease.InBack).
             OnComplete(() =>
             {
                 if (callBack != null) callBack();

@@ -41,7 +41,7 @@ public class MakeSoupPopup : BasePopUp
 
 #region 变量
 
-    int vetCount = 0;
+    int vegCount = 0;
     float z = 0;
     List<SpriteRenderer> styleList = new List<SpriteRenderer>();
     private int stateCount = 0;
@@ -91,11 +91,11 @@ public class MakeSoupPopup : BasePopUp
         z -= 1;
         pos.z = z;
         img.transform.localPosition = pos;
-        vetCount++;
+        vegCount++;
         LevelPageManager.Instance.gameViewController.PlaySmallParticle(img.transform.position);
         // After the third ingredient the picker slides off and the heat buttons take over; the
         // block layer stays up until that slide finishes.
-        if (vetCount == 3)
+        if (vegCount == 3)
         {
             bottomUI.DOAnchorPosX(800, 0.7f).SetEase(Ease.OutBack).OnComplete(() =>
             {
@@ -189,8 +189,7 @@ public class MakeSoupPopup : BasePopUp
         {
             percent += Time.deltaTime;
             // Scales elapsed time into 0..1 for the bar, e.g. 2 s gives 0.5.
-            float n = percent * 0.25f;
-            progress.setProgress("HeatSoup", n);
+            progress.setProgress("HeatSoup", percent * 0.25f);
             yield return new WaitForSeconds(Time.deltaTime);
         }
         progress.hideProgress();
@@ -214,9 +213,9 @@ public class MakeSoupPopup : BasePopUp
     {
         if(tool.currentCollider.gameObject.name == "pan" && !fill.activeSelf)
         {
-            var r = soup.color;
-            r.a -= 0.25f;
-            soup.color = r;
+            var color = soup.color;
+            color.a -= 0.25f;
+            soup.color = color;
             fill.SetActive(true);
         }
         else if(tool.currentCollider.gameObject.name == "plate" && fill.activeSelf)

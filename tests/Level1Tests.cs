@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Level 1 played through the host from the map (issue: level 1 with the herb popup).</summary>
+/// <summary>Level 1, with its herb popup, played through the host from the map.</summary>
 public class Level1Tests
 {
     static Level1.GameViewController View => Level1.LevelPageManager.Instance.gameViewController;

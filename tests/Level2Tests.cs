@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Level 2, played through the host (issue: the dolphin's tools and the cookie feeding).</summary>
+/// <summary>Level 2, played through the host: the dolphin's tools and the cookie feeding.</summary>
 public class Level2Tests
 {
     static bool Done(string tool) => Play.Find(tool).GetComponent<UIToolCompleteCheck>().Complete;

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Level 3 played through the host (issue 9: salad, pasta, soup, juice and the match).</summary>
+/// <summary>Level 3 played through the host: salad, pasta, soup, juice and the match.</summary>
 public class Level3Tests
 {
     /// <summary>A game that taps level 3 on the map and reads its opening story through.</summary>

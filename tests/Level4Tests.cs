@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
 
-/// <summary>Level 4, played through the host (issue 10), and the compass rule.</summary>
+/// <summary>Level 4, played through the host, and the compass rule.</summary>
 public class Level4Tests
 {
     /// <summary>Presses on a tool, moves it over each place in turn, and lets go.</summary>

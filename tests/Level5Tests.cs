@@ -5,7 +5,7 @@ using Bone2D;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Level 5, the bubble run, played through the host (issue 11).</summary>
+/// <summary>Level 5, the bubble run, played through the host.</summary>
 public class Level5Tests
 {
     static Level5.GameViewController View => Level5.LevelPageManager.Instance.gameViewController;

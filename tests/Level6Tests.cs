@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The finish page and the presents after a level, played through the host (issue 12).</summary>
+/// <summary>The finish page and the presents after a level, played through the host.</summary>
 public class Level6Tests
 {
     static string TextOf(string name) => Play.Find(name).GetComponent<Text>().text;

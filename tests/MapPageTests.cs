@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The map page, played through the host (issue: the start and the map page).</summary>
+/// <summary>The start and the map page, played through the host.</summary>
 public class MapPageTests
 {
     static bool Tappable(string marker) => Play.Find(marker).GetComponent<Collider2D>().enabled;

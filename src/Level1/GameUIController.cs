@@ -259,7 +259,7 @@ namespace Level1
 
         public void ShowHerbPopup(Transform startPos)
         {
-            HerbPopup popup = BasePopUp.Show<HerbPopup>("HerbPopup", startPos);
+            BasePopUp.Show<HerbPopup>("HerbPopup", startPos);
         }
     }
 }

@@ -198,10 +198,9 @@ namespace Level1
                         });
                     };
                     tool.drager.BackPosition();
-                    var comp = tools[2];
                     // tools[2] stays untouchable after grinding until the bowl button is pressed
                     // and FallBowlAnimate marks it done.
-                    comp.SetTouchEnable(false);
+                    tools[2].SetTouchEnable(false);
                 }, true);
             }
         }
@@ -341,8 +340,7 @@ namespace Level1
                             spoonTool.gameObject.SetActive(true);
                             bottle.DOLocalMoveX(0, 1).OnComplete(() =>
                             {
-                                var waterani = bottle.GetComponent<Armature>();
-                                waterani.PlayAnimationByIndex(1);
+                                bottle.GetComponent<Armature>().PlayAnimationByIndex(1);
                             });
                             spoonTool.DOAnchorPosX(250, 1).OnComplete(() =>
                             {
@@ -520,10 +518,10 @@ namespace Level1
         private void SetToolDone(GameObject t)
         {
             AudioManager.Instance.PlaySoundEffect("UI/shiny");
-            var tcm = t.GetComponent<CollisionTriggerTool>();
-            if (tcm)
+            var tool = t.GetComponent<CollisionTriggerTool>();
+            if (tool)
             {
-                tcm.SetDragEnable(false);
+                tool.SetDragEnable(false);
             }
             // The tool's image stops taking raycasts between the finish and the 1.8 s check, so it
             // cannot be tapped again while the star and particles play.
@@ -538,12 +536,12 @@ namespace Level1
             {
                 AudioManager.Instance.PlaySoundEffect("UI/tool_done");
                 Transform prefab = Resources.Load<Transform>("StarAnimImage");
-                Transform StarAnimImage = Object.Instantiate(prefab);
+                Transform starAnimImage = Object.Instantiate(prefab);
                 // The star lands 0.2 units right of the tool after a 0.5 s delay and a 0.5 s move.
                 // It is then destroyed, so none of these objects are left behind.
-                StarAnimImage.DOMove(t.transform.position+new Vector3(0.2f,0,0), 0.5f).SetDelay(0.5f).OnComplete(() =>
+                starAnimImage.DOMove(t.transform.position+new Vector3(0.2f,0,0), 0.5f).SetDelay(0.5f).OnComplete(() =>
                 {
-                    Destroy(StarAnimImage.gameObject);
+                    Destroy(starAnimImage.gameObject);
                 });
             }));
             LevelPageManager.Instance.quanpingParticle.Play();
@@ -557,9 +555,9 @@ namespace Level1
                     img.raycastTarget = true;
                 }
                 var doneCount = 0;
-                foreach(var c in tools)
+                foreach(var check in tools)
                 {
-                    if (c.Complete) doneCount++;
+                    if (check.Complete) doneCount++;
                 }        
 
                 // Five entries in tools means every step is finished. The finish story starts only
@@ -591,8 +589,7 @@ namespace Level1
                 }
                 else if(useToolInOrder)
                 {
-                    var uiTool = tools[doneCount];
-                    uiTool.SetTouchEnable(true);
+                    tools[doneCount].SetTouchEnable(true);
                 }
             }));
         }

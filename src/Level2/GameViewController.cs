@@ -96,9 +96,9 @@ namespace Level2
         {
             gaming.localScale = Vector3.one;
             gaming.gameObject.SetActive(true);
-            foreach (var VARIABLE in lineList)
+            foreach (var line in lineList)
             {
-                VARIABLE.DOFade(1f,1.5f);
+                line.DOFade(1f,1.5f);
             }
         }
 
@@ -121,7 +121,7 @@ namespace Level2
                 // Appends the text after the fifth character of the line's name, so names are
                 // expected to carry a digit there. lineName accumulates every cut line, so the
                 // Contains tests below see all cuts so far.
-                lineName = lineName + (tool.currentCollider.transform.parent).name.Substring(5);
+                lineName = lineName + tool.currentCollider.transform.parent.name.Substring(5);
                 // Net pieces fall away by which lines are cut: piece 0 needs line 1, piece 1 needs
                 // lines 1 and 2, piece 2 needs 2 and 3, piece 3 needs 3. Checks repeat on each
                 // cut, so a piece can be tweened again after it has gone.
@@ -196,7 +196,7 @@ namespace Level2
                 });
 
                 // Share of colliders already cleared, e.g. 10 total with 4 left gives 0.6.
-                var handleTargetAlpha = (float)(tool.totalColliderCount - tool.targetColliderCount) / (float)tool.totalColliderCount;
+                var handleTargetAlpha = (float)(tool.totalColliderCount - tool.targetColliderCount) / tool.totalColliderCount;
                 progress.setProgress("SoapToolC", handleTargetAlpha);
                 PlaySmallParticle(handleTarget.transform.position);
 
@@ -329,12 +329,12 @@ namespace Level2
             currentSuture = tool.currentCollider.transform.parent;
             // Offset from the tool's trigger point to the wound, flattened in z and applied with
             // SetRelative so the trigger point lands on the wound.
-            var tr = tool.currentCollider.transform.parent.position - tool.drager.triggerPos.transform.position;
+            var offset = tool.currentCollider.transform.parent.position - tool.drager.triggerPos.transform.position;
 
-            tr.z = 0;
+            offset.z = 0;
 
             tool.RemoveCurrentCollider(null, true);
-            tool.transform.DOMove(tr, 0.3f)
+            tool.transform.DOMove(offset, 0.3f)
                 .SetRelative()
                 .OnComplete(() =>
                 {
@@ -420,8 +420,8 @@ namespace Level2
             clamp2Slot.transform.localPosition = new Vector3(clamp1Slot.transform.localPosition.x, clamp1Slot.transform.localPosition.y, -2);
 
             currentGerm = tool.currentCollider.transform.parent;
-            var tr = tool.currentCollider.transform.position - tool.drager.triggerPos.transform.position;
-            tr.z = 0;
+            var offset = tool.currentCollider.transform.position - tool.drager.triggerPos.transform.position;
+            offset.z = 0;
 
             // The germ is unparented and moved to the UI sorting layer so it draws above the
             // dolphin while the tweezers move.
@@ -432,7 +432,7 @@ namespace Level2
 
 
             tool.RemoveCurrentCollider(null, true);
-            tool.transform.DOMove(tr, 0.3f)
+            tool.transform.DOMove(offset, 0.3f)
                 .SetRelative()
                 .OnComplete(() =>
                 {
@@ -562,8 +562,7 @@ namespace Level2
             cooking = true;
             while (cooking)
             {
-                var t = UnityEngine.Random.Range(3f, 5f);
-                yield return new WaitForSeconds(t);
+                yield return new WaitForSeconds(UnityEngine.Random.Range(3f, 5f));
                 if (!cooking)
                 {
                     break;
@@ -662,8 +661,7 @@ namespace Level2
 
         public void PlaySmallParticle(Vector3 position)
         {
-            var small = LevelPageManager.Instance.quanpingsmallParticle.gameObject;
-            small.transform.position = position;
+            LevelPageManager.Instance.quanpingsmallParticle.transform.position = position;
             LevelPageManager.Instance.quanpingsmallParticle.Play();
             AudioManager.Instance.PlaySoundEffect("UI/shiny");
         }
@@ -680,23 +678,23 @@ namespace Level2
             {
                 tool.SetDragEnable(false);
             }
-            var r = t.GetComponent<Image>();
-            if (r)
+            var img = t.GetComponent<Image>();
+            if (img)
             {
-                r.raycastTarget = false;
+                img.raycastTarget = false;
             }
             StartCoroutine(DelayCallBack(1.5f, () =>
             {
                 AudioManager.Instance.PlaySoundEffect("UI/tool_done");
 
                 var starAnimation = Resources.Load<Transform>("StarAnimImage");
-                var StarAnimImage = Instantiate(starAnimation);
+                var starAnimImage = Instantiate(starAnimation);
 
-                StarAnimImage.DOMove(t.transform.position + new Vector3(0.2f, 0, 0), 0.5f)
+                starAnimImage.DOMove(t.transform.position + new Vector3(0.2f, 0, 0), 0.5f)
                     .SetDelay(0.5f)
                     .OnComplete(() =>
                     {
-                        Destroy(StarAnimImage.gameObject);
+                        Destroy(starAnimImage.gameObject);
                     });
             }));
             LevelPageManager.Instance.quanpingParticle.Play();
@@ -704,15 +702,15 @@ namespace Level2
             StartCoroutine(DelayCallBack(1.8f, () =>
             {
                 t.SendMessage("OnComplete");
-                if (r)
+                if (img)
                 {
-                    r.raycastTarget = true;
+                    img.raycastTarget = true;
                 }
 
                 var completCount = 0;
-                foreach (var VARIABLE in tools)
+                foreach (var check in tools)
                 {
-                    if (VARIABLE.Complete)
+                    if (check.Complete)
                     {
                         completCount++;
                     }
@@ -721,8 +719,7 @@ namespace Level2
                 // tools completing in array order.
                 if (useToolInOrder && completCount < tools.Length)
                 {
-                    var n = tools[completCount];
-                    n.SetTouchEnable(true);
+                    tools[completCount].SetTouchEnable(true);
                 }
 
             }));

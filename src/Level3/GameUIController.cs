@@ -66,8 +66,7 @@ namespace Level3
             {
                 // Passing true includes inactive children, so icons in hidden bars are unlocked
                 // too.
-                ToolIconButton[] asts = icons.GetComponentsInChildren<ToolIconButton>(true);
-                foreach (var item in asts)
+                foreach (var item in icons.GetComponentsInChildren<ToolIconButton>(true))
                 {
                     item.Unlock(false);
                 }
@@ -76,8 +75,7 @@ namespace Level3
 
         public void UnlockLevels()
         {
-            BaseTool[] btns = firstBar.GetComponentsInChildren<BaseTool>(true);
-            foreach (var item in btns)
+            foreach (var item in firstBar.GetComponentsInChildren<BaseTool>(true))
             {
                 if (item.iapShopType == IapPopUp.IapShopType.Full_Level)
                 {
@@ -268,22 +266,22 @@ namespace Level3
 
         public void ShowSaladPopup(Transform startPos)
         {
-            MakeSaladPopupController popup = BasePopUp.Show<MakeSaladPopupController>("MakeSaladPopup", startPos);
+            BasePopUp.Show<MakeSaladPopupController>("MakeSaladPopup", startPos);
         }
 
         public void ShowPastaPopup(Transform startPos)
         {
-            MakePastaPopup popup = BasePopUp.Show<MakePastaPopup>("MakePastaPopup", startPos);
+            BasePopUp.Show<MakePastaPopup>("MakePastaPopup", startPos);
         }
 
         public void ShowSoupPopup(Transform startPos)
         {
-            MakeSoupPopup popup = BasePopUp.Show<MakeSoupPopup>("MakeSoupPopup", startPos);
+            BasePopUp.Show<MakeSoupPopup>("MakeSoupPopup", startPos);
         }
 
         public void ShowMatchPopup(Transform startPos)
         {
-            MatchPopup popup = BasePopUp.Show<MatchPopup>("MatchPopup", startPos);
+            BasePopUp.Show<MatchPopup>("MatchPopup", startPos);
         }
     }
 }

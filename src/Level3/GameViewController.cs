@@ -174,7 +174,7 @@ namespace Level3
 
         #endregion
 
-        #region javaDrink
+        #region juice
 
         public void OnBottleHover(CollisionTriggerTool tool)
         {
@@ -260,10 +260,9 @@ namespace Level3
 
         public void RefreshMatchDisplay(MatchPopup controller)
         {
-            UIToolCompleteCheck check = tools[4];
             // Touch on the match tool stays off from this point. The matches are lit by dragging
             // matchTool, and later steps reach tools[4] through OnMatchHover.
-            check.SetTouchEnable(false);
+            tools[4].SetTouchEnable(false);
             Transform match = controller.match;
             match.transform.parent = matchParent;
 
@@ -340,10 +339,10 @@ namespace Level3
         private void SetToolDone(GameObject t)
         {
             AudioManager.Instance.PlaySoundEffect("UI/shiny");
-            CollisionTriggerTool rd = t.GetComponent<CollisionTriggerTool>();
-            if (rd)
+            CollisionTriggerTool tool = t.GetComponent<CollisionTriggerTool>();
+            if (tool)
             {
-                rd.SetDragEnable(false);
+                tool.SetDragEnable(false);
             }
             Image img = t.GetComponent<Image>();
             if (img)
@@ -354,10 +353,10 @@ namespace Level3
             {
                 AudioManager.Instance.PlaySoundEffect("UI/tool_done");
                 Transform prefab = Resources.Load<Transform>("StarAnimImage");
-                Transform StarAnimImage = Instantiate(prefab);
-                StarAnimImage.DOMove(t.transform.position+ new Vector3(0.2f, 0, 0),0.5f).SetDelay(0.5f).OnComplete(()=> 
+                Transform starAnimImage = Instantiate(prefab);
+                starAnimImage.DOMove(t.transform.position+ new Vector3(0.2f, 0, 0),0.5f).SetDelay(0.5f).OnComplete(()=> 
                 {
-                    Destroy(StarAnimImage.gameObject);
+                    Destroy(starAnimImage.gameObject);
                 });
             }));
             LevelPageManager.Instance.quanpingParticle.Play();
@@ -371,9 +370,9 @@ namespace Level3
                     img.raycastTarget = true;
                 }
                 int doneCount = 0;
-                foreach (UIToolCompleteCheck tcc in tools)
+                foreach (UIToolCompleteCheck check in tools)
                 {
-                    if (tcc.Complete)
+                    if (check.Complete)
                     {
                         doneCount++;
                     }
@@ -394,22 +393,19 @@ namespace Level3
                         {
                             gaming.transform.DOLocalMoveX(-2.5f, 1.5f).OnComplete(() =>
                              {
-                                 UIToolCompleteCheck tcc = tools[doneCount];
-                                 tcc.SetTouchEnable(true);
+                                 tools[doneCount].SetTouchEnable(true);
                              });
                         }
                         else if (doneCount == 4)
                         {
                             gaming.transform.DOLocalMoveX(-7.6f, 1.5f).OnComplete(() =>
                              {
-                                 UIToolCompleteCheck tcc = tools[doneCount];
-                                 tcc.SetTouchEnable(true);
+                                 tools[doneCount].SetTouchEnable(true);
                              });
                         }
                         else
                         {
-                            UIToolCompleteCheck tcc = tools[doneCount];
-                            tcc.SetTouchEnable(true);
+                            tools[doneCount].SetTouchEnable(true);
                         }
                     }
                 }

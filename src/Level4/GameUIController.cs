@@ -47,8 +47,8 @@ namespace Level4
             secondBar.gameObject.SetActive(false);
 
             // Panels start hidden and are moved into the content only when chosen.
-            foreach(var tempt in SecondIcons) {
-                tempt.gameObject.SetActive(false);
+            foreach(var panel in SecondIcons) {
+                panel.gameObject.SetActive(false);
             }
         }
 
@@ -56,31 +56,29 @@ namespace Level4
         /// 解锁全部道具，（道具，装饰物）
         /// </summary>
         public void UnlockToolsAndDecoras() {
-            foreach(var tempt in SecondIcons) {
-                UnlockToolIcons(tempt);
+            foreach(var panel in SecondIcons) {
+                UnlockToolIcons(panel);
             }
         }
 
         /// <summary>
-        /// step1...n: 解锁道具icons中的全部道具
+        /// 解锁道具icons中的全部道具
         /// </summary>
         void UnlockToolIcons(Transform icons) {
             if(!icons) return;
-            var totalIcons = icons.GetComponentsInChildren<ToolIconButton>(true);
-            foreach(var tempt in totalIcons) {
-                tempt.Unlock(false);
+            foreach(var icon in icons.GetComponentsInChildren<ToolIconButton>(true)) {
+                icon.Unlock(false);
             }
         }
 
         /// <summary>
-        /// step1...n: 解锁全部关卡
+        /// 解锁全部关卡
         /// </summary>
         public void UnlockLevels() {
-            var totalLevels = firstBar.GetComponentsInChildren<BaseTool>(true);
-            foreach(var tempt in totalLevels) {
+            foreach(var tool in firstBar.GetComponentsInChildren<BaseTool>(true)) {
                 // Only full-level purchase items are unlocked here.
-                if(tempt.iapShopType == IapPopUp.IapShopType.Full_Level) {
-                    tempt.Unlock();
+                if(tool.iapShopType == IapPopUp.IapShopType.Full_Level) {
+                    tool.Unlock();
                 }
             }
         }
@@ -192,13 +190,13 @@ namespace Level4
                 OnComplete(()=> { 
                     // Switch-off is allowed briefly so every toggle in each group can be cleared,
                     // then restored.
-                    foreach(var group in m_SecondContent)
+                    foreach(Transform group in m_SecondContent)
                     {
-                        var ts = (group as Transform).GetComponent<ToggleGroup>();
+                        var ts = group.GetComponent<ToggleGroup>();
                         ts.allowSwitchOff = true;
-                        foreach(var t in group as Transform)
+                        foreach(Transform t in group)
                         {
-                            (t as Transform).GetComponent<Toggle>().isOn = false;
+                            t.GetComponent<Toggle>().isOn = false;
                         }
                         ts.allowSwitchOff = false;
                     }
@@ -212,7 +210,7 @@ namespace Level4
             AudioManager.Instance.PlaySoundEffect("UI/RopeSwing", 1, 0.9f);
             firstBar.DOAnchorPosX(85, 0.4f).SetEase(Ease.OutBack).SetDelay(0.9f).OnComplete(()=> { BlockLayer.Remove(); });
             // Leaving the decoration panel, SecondIcons[0], confirms the decoration.
-            if((m_SecondContent as Transform).GetChild (0) == SecondIcons[0])
+            if(m_SecondContent.GetChild (0) == SecondIcons[0])
             {
                 LevelPageManager.Instance.gameViewController.OnDecorationConfirm ();
             }
@@ -235,7 +233,7 @@ namespace Level4
 
         public void ShowHammerGamePopup(Transform startPos)
         {
-            var hammerPopup = BasePopUp.Show<HammerGamePopup>("HammerGamePopup", startPos);
+            BasePopUp.Show<HammerGamePopup>("HammerGamePopup", startPos);
         }
     }
 }

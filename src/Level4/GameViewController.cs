@@ -356,7 +356,7 @@ namespace Level4
             _scissorsIsDraging = true;
             // Vector2.Angle is unsigned, 0 to 180, so Update uses the x comparison to choose the
             // direction of rotation.
-            angleZ = Vector2.Angle(Vector2.up, (Vector2)(scissorsLookGo.position - scissorsTool.transform.position));
+            angleZ = Vector2.Angle(Vector2.up, scissorsLookGo.position - scissorsTool.transform.position);
         }
 
         public void EndDragScissors()
@@ -368,7 +368,7 @@ namespace Level4
         {
             if (_scissorsIsDraging)
             {
-                float angle = Vector2.Angle(Vector2.up, (Vector2)(scissorsLookGo.position - scissorsTool.transform.position));
+                float angle = Vector2.Angle(Vector2.up, scissorsLookGo.position - scissorsTool.transform.position);
                 if (scissorsLookGo.transform.position.x < scissorsTool.transform.position.x)
                 {
                     scissorsTool.transform.rotation = Quaternion.Euler(new Vector3(0, 0, angleZ + angle));
@@ -514,10 +514,9 @@ namespace Level4
                                                      pointerParent.GetChild(0).GetComponent<BoxCollider2D>().enabled = true;
                                                      LevelPageManager.Instance.uiController.ShowHandTip(pointerParent.position,
                                                                                                         compasses.position);
-                                                     var t = tools[4];
                                                      // Touch on tools[4] stays off because the pointer,
                                                      // not that tool, is used to finish the last stage.
-                                                     t.SetTouchEnable(false);
+                                                     tools[4].SetTouchEnable(false);
                                                      BlockLayer.Remove();
                                                  };
             }
@@ -628,10 +627,10 @@ namespace Level4
         private void SetToolDone(GameObject t)
         {
             AudioManager.Instance.PlaySoundEffect("UI/shiny");
-            CollisionTriggerTool drop = t.GetComponent<CollisionTriggerTool>();
-            if (drop)
+            CollisionTriggerTool tool = t.GetComponent<CollisionTriggerTool>();
+            if (tool)
             {
-                drop.SetDragEnable(false); //禁用
+                tool.SetDragEnable(false); //禁用
                 
             }
             Image img = t.GetComponent<Image>();
@@ -643,12 +642,12 @@ namespace Level4
             StartCoroutine(DelayCallBack(1.5f, () =>
             {
                     AudioManager.Instance.PlaySoundEffect("UI/tool_done");
-                    Transform a = Resources.Load<Transform>("StarAnimImage");
-                    Transform StarAnimImage = Instantiate(a);
+                    Transform prefab = Resources.Load<Transform>("StarAnimImage");
+                    Transform starAnimImage = Instantiate(prefab);
 
-                    StarAnimImage.DOMove(t.transform.position + new Vector3(0.2f, 0, 0), 0.5f).SetDelay(0.5f).OnComplete(() =>
+                    starAnimImage.DOMove(t.transform.position + new Vector3(0.2f, 0, 0), 0.5f).SetDelay(0.5f).OnComplete(() =>
                     {
-                        Destroy(StarAnimImage.gameObject);
+                        Destroy(starAnimImage.gameObject);
                     });
             }));
             LevelPageManager.Instance.quanpingParticle.Play();
@@ -663,9 +662,9 @@ namespace Level4
                 }
 
                 int doneCount = 0;
-                foreach (var tool in tools)
+                foreach (var check in tools)
                 {
-                    if (tool.Complete) doneCount++;
+                    if (check.Complete) doneCount++;
                 }
 
                 // Fixed at five, so the finish story only plays if exactly five entries in tools
@@ -681,8 +680,7 @@ namespace Level4
                     {
                         // doneCount is both the number finished and the index of the next tool,
                         // which holds only when tools finish in array order.
-                        var nextTool = tools[doneCount];
-                        nextTool.SetTouchEnable(true);
+                        tools[doneCount].SetTouchEnable(true);
                     }
                 }
             }));

@@ -28,20 +28,20 @@ namespace Level4
             ModuleManager.Instance.EnterModule("xxx", !PluginManager.Instance.IsAdRemovedByIAP);
             // The namespace is read by reflection from this method's declaring type, so moving the
             // class to another namespace changes which level it reports.
-            string name = System.Reflection.MethodInfo.GetCurrentMethod().DeclaringType.Namespace;
-            Debug.Log("currentLevelName: " + name);
+            string levelName = System.Reflection.MethodInfo.GetCurrentMethod().DeclaringType.Namespace;
+            Debug.Log("currentLevelName: " + levelName);
             // The level number is the last character of this class's namespace, so only
             // single-digit levels parse; "Level4" gives 4.
-            currentLevelIndex = int.Parse(name.Substring(name.Length - 1, 1));
+            currentLevelIndex = int.Parse(levelName.Substring(levelName.Length - 1, 1));
             // Only the first level skips the scene lock; every other level starts the game from
             // the lock's callback.
-            if (name == "Level1")
+            if (levelName == "Level1")
             {
                 StartGame();
             }
             else
             {
-                ShowSceneLock(name, () =>
+                ShowSceneLock(levelName, () =>
                 {
                     StartGame();
                 });

@@ -206,7 +206,6 @@ namespace Level5
             }
             BlockLayer.Show("BlockLayer2");
             var content = currentPanel.Find("Content");
-            var mask = currentPanel.Find("Mask").GetComponent<Image>();
             content.localScale = Vector3.one;
             AudioManager.Instance.PlaySoundEffect("UI/pop_up_close", 1f, sfxDelay: 0.5f);
             // currentPanel is cleared before the callback, so the callback can open the next

@@ -270,7 +270,7 @@ namespace Level5
                 x = Random.Range(1, maxX);
             }
             // For example, with spacing 4, enemy 2 sits at -3.74 + 8 = 4.26 in mover space.
-            float y = -3.74f + enemyDurationY * (enemyNum);
+            float y = -3.74f + enemyDurationY * enemyNum;
             enemyNum += 1;
             t.localPosition = new Vector3(x, y, 5);
 
@@ -314,9 +314,9 @@ namespace Level5
             }
             else
             {
-                List<Transform> Ts = new List<Transform>();
-                Ts.Add(go.transform);
-                objDic.Add(go.name, Ts);
+                List<Transform> pool = new List<Transform>();
+                pool.Add(go.transform);
+                objDic.Add(go.name, pool);
             }
         }
 

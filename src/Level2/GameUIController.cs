@@ -54,8 +54,7 @@ namespace Level2
             // Unity's bool conversion also skips destroyed entries as well as null ones.
             if (icons)
             {
-                var tools = icons.GetComponentsInChildren<ToolIconButton>(true);
-                foreach (var tool in tools)
+                foreach (var tool in icons.GetComponentsInChildren<ToolIconButton>(true))
                 {
                     tool.Unlock(false);
                 }
@@ -64,8 +63,7 @@ namespace Level2
 
         public void UnlockLevels()
         {
-            var iconButtons = firstBar.GetComponentsInChildren<BaseTool>(true);
-            foreach (var item in iconButtons)
+            foreach (var item in firstBar.GetComponentsInChildren<BaseTool>(true))
             {
                 // Only tools whose purchase type is a full level are unlocked here.
                 if (item.iapShopType == IapPopUp.IapShopType.Full_Level)
@@ -207,18 +205,18 @@ namespace Level2
             AudioManager.Instance.PlaySoundEffect("UI/RopeSwing", 1f, 0.4f);
             secondBar.DOAnchorPosX(-120, 0.4f).SetDelay(0.4f).SetEase(Ease.InBack).OnComplete(() => {
                 //auto disable unnecessary toggles.
-                foreach (Transform firstTrans in m_SecondContent)
+                foreach (Transform panel in m_SecondContent)
                 {
-                    var groups = firstTrans.GetComponent<ToggleGroup>();
+                    var toggleGroup = panel.GetComponent<ToggleGroup>();
                     // Switch-off is allowed only while clearing, because a ToggleGroup that
                     // forbids it keeps one toggle on and would stop the last one turning off. It
                     // is disabled again afterwards.
-                    groups.allowSwitchOff = true;
-                    foreach (Transform transform in firstTrans)
+                    toggleGroup.allowSwitchOff = true;
+                    foreach (Transform toggle in panel)
                     {
-                        transform.GetComponent<Toggle>().isOn = false;
+                        toggle.GetComponent<Toggle>().isOn = false;
                     }
-                    groups.allowSwitchOff = false;
+                    toggleGroup.allowSwitchOff = false;
                 }
 
                 secondBar.gameObject.SetActive(false);
